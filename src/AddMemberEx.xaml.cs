@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using System.Collections;
-using Raumplaner2.Properties;
 using System.IO;
 using Microsoft.Win32;
 
@@ -407,5 +406,12 @@ namespace Raumplaner2
 
             }
         }
+    }
+
+    /// <summary>
+    /// Element type of the Records collection of AddMember and AddMemberEx, which holds nothing.
+    /// </summary>
+    public class Record
+    {
     }
 }

@@ -15,8 +15,72 @@ namespace Raumplaner2 {
 /// </summary>
 public class HolidaysAndEventsEx
 {
+	// full day, morning, afternoon or a span of minutes: the flag M, A or E after the comma in work2
+	public enum eWhat
+	{
+		full,
+		morning,
+		afternoon,
+		minute
+	}
+
 	public string sName;
 	public  HolidaysAndEvents holidaysAndEvents;
+
+	public HolidaysAndEventsEx(string sMember, DateTime dtFrom, DateTime dtTo, string sWork, eWhat what,
+		System.Windows.Media.Color color, string sComment, int nId, string sBehandler, string sRaum, string sTodo)
+	{
+		sName = sMember;
+		holidaysAndEvents = new HolidaysAndEvents();
+		holidaysAndEvents.dtFrom = dtFrom;
+		holidaysAndEvents.dtTo = dtTo;
+		holidaysAndEvents.sWork = sWork;
+		holidaysAndEvents.what = what;
+		holidaysAndEvents.color = color;
+		holidaysAndEvents.sComment = sComment;
+		holidaysAndEvents.nId = nId;
+		holidaysAndEvents.sBehandler = sBehandler;
+		holidaysAndEvents.sRaum = sRaum;
+		holidaysAndEvents.sTodo = sTodo;
+	}
+
+	public string Member() { return sName; }
+	public DateTime From() { return holidaysAndEvents.dtFrom; }
+	public DateTime To() { return holidaysAndEvents.dtTo; }
+	public string Comment() { return holidaysAndEvents.sComment; }
+	public int id() { return holidaysAndEvents.nId; }
+	public System.Windows.Media.Color color() { return holidaysAndEvents.color; }
+	public string Behandler() { return holidaysAndEvents.sBehandler; }
+	public string Raum() { return holidaysAndEvents.sRaum; }
+	public string Todo() { return holidaysAndEvents.sTodo; }
+}
+
+/// <summary>
+/// The record of one booking: start, end, work text and part of day, colour, comment, id (-1 for
+/// a booking not yet stored), therapist, room and task.
+/// </summary>
+public class HolidaysAndEvents
+{
+	public DateTime dtFrom;
+	public DateTime dtTo;
+	public string sWork;
+	public HolidaysAndEventsEx.eWhat what;
+	public System.Windows.Media.Color color;
+	public string sComment;
+	public int nId;
+	public string sBehandler;
+	public string sRaum;
+	public string sTodo;
+}
+
+/// <summary>
+/// Which kind of person a members window or storage handles: therapists (group "0") or patients
+/// (group "1").
+/// </summary>
+public enum PersonIs
+{
+	Behandler,
+	Kunde
 }
 /// <summary>
 /// One storage contract for both backends. IsMySql lets callers branch on which one is in use.

@@ -12,6 +12,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 
 namespace Raumplaner2
@@ -372,6 +373,7 @@ namespace Raumplaner2
 
                     try
                     {
+                        settingsToSave = SettingsLocal.Read();
                         myFrameRendererDay.m_bShowAsc = settingsToSave.SortUpDown;
                         myFrameRendererDay.SetUserInfoWidth(settingsToSave.UserInfoWidth);
                         myFrameRendererDay.SetUserRowHeight(settingsToSave.UserRowHeight);

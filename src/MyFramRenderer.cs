@@ -1,4 +1,3 @@
-using ControlLibrary;
 using System;
 using System.Collections;
 using System.Collections.Generic;

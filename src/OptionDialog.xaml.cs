@@ -157,7 +157,7 @@ namespace Raumplaner2 {
             SettingsToSave settings = new SettingsToSave();
             settings = SettingsLocal.Read();
 
-            settings.duration = (timepickerDuration.Value.Value - DateTime.MinValue).Minutes;
+            settings.duration = (int)(timepickerDuration.Value.Value - DateTime.MinValue).TotalMinutes;
             settings.UserInfoWidth = (int)dudUserInfoWidth.Value;
             settings.UserRowHeight = (int)dudUserRowHeight.Value;
             // .Hours keeps only the whole hours, so 08:30 is saved as 8.

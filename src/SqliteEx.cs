@@ -8,7 +8,8 @@ namespace Raumplaner2
     using System.IO;
     using System.Linq;
 
-    using DB_Connect;
+    using static DB_Connect;
+    using ProjectData = DB_MySql.ProjectData;
 
     using System.Windows.Media;
 
@@ -760,7 +761,7 @@ namespace Raumplaner2
                             }
 
                             Color colorEv = System.Windows.Media.Colors.AliceBlue;
-                            if (behandlerKunde == BehandlerKunde.behandler)
+                            if (behandlerKunde == BehandlerKunde.Behandler)
                             {
                                 colorEv = this.GetColorFromMember(an, vn, sA);
                             }
@@ -1580,5 +1581,17 @@ namespace Raumplaner2
 
             return false;
         }
+    }
+
+    /// <summary>
+    /// A person listed in the planner, as GetMembersInPlaner reads it. A record compares by value,
+    /// which its duplicate check relies on.
+    /// </summary>
+    public record MemberData
+    {
+        public string Name { get; set; }
+        public string Vorname { get; set; }
+        public string Anrede { get; set; }
+        public string Behandler { get; set; }
     }
 }

@@ -138,7 +138,7 @@ namespace Raumplaner2
         private void MenuItemPrint_Click(object sender, RoutedEventArgs e)
         {
             // The free licence stops here, before any print dialog opens.
-            if (License.s_ProgramLicenceModel == License.eProgramLicenceModel.Free)
+            if (License.s_ProgramLicenceModel == ProgramLicenceModel.Free)
             {
                 MessageBox.Show("Das wird in Ihrer Version nicht unterstützt !" + "\r\nSie können jederzeit eine andere wählen !", "", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;

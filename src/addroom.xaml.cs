@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;
-using Raumplaner2.Properties;
 using System.Collections.ObjectModel;
 using System.Collections;
 using Raumplaner2;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Raumplaner2.Properties;
 using Raumplaner2;
 
 namespace Raumplaner2

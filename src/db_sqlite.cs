@@ -11,6 +11,7 @@ using System.Data.SqlTypes;
 using MySql.Data.MySqlClient;
 using System.Data.SQLite;
 using Raumplaner2;
+using ProjectData = Raumplaner2.DB_MySql.ProjectData;
 
 
 namespace Raumplaner2
@@ -834,18 +835,18 @@ namespace Raumplaner2
                 sName = sSplits[0].Trim();
             }
 
-            if (toDisplay == ToDisplay.Raum)
+            if (toDisplay == ToDisplay.Mode_1)
             {
                 cmdText = "UPDATE planer SET outTimeEx = @p0,  raum = @p1,  inTimeEx = @p2 WHERE id = @p3";
                 aValues = new object[] { dtNewOutTime.ToString("u"), sMember, dtNewInTime.ToString("u"), nID };
             }
-            else if (toDisplay == DB_Connect.ToDisplay.Behandler)
+            else if (toDisplay == DB_Connect.ToDisplay.Mode_2)
             {
                 cmdText = "UPDATE planer SET outTimeEx = @p0,  behandler = @p1,  inTimeEx = @p2 WHERE id = @p3";
                 aValues = new object[] { dtNewOutTime.ToString("u"), sMember, dtNewInTime.ToString("u"), nID };
             }
 
-            if (toDisplay == DB_Connect.ToDisplay.Kunden)
+            if (toDisplay == DB_Connect.ToDisplay.Mode_3)
             {
                 cmdText = "UPDATE planer SET outTimeEx = @p0,  name = @p1,  vorname = @p2,  anrede = @p3,  inTimeEx = @p4 WHERE id = @p5";
                 aValues = new object[] { dtNewOutTime.ToString("u"), sName, sVorname, sAnrede, dtNewInTime.ToString("u"), nID };
@@ -1173,7 +1174,7 @@ namespace Raumplaner2
                 {
 
                    
-                    if(toDisplay == ToDisplay.Raum)
+                    if(toDisplay == ToDisplay.Mode_1)
                     {
                         // Both bounds are inclusive. An open booking has outTimeEx '', which sorts
                         // below any "u" string, so it never matches here. Raum and Behandler
@@ -1181,12 +1182,12 @@ namespace Raumplaner2
                         cmdText = "SELECT anrede,vorname,name,inTimeEx,outTimeEx,comment,work2,id,behandler,raum,todo FROM planer WHERE raum = @p0 AND inTimeEx <= '" + dt.ToString("u") + "' AND outTimeEx >= '" + dt.ToString("u") + "'";
                         aValues = new object[] { sNameFrom };
                     }
-                    else if (toDisplay == DB_Connect.ToDisplay.Behandler)
+                    else if (toDisplay == DB_Connect.ToDisplay.Mode_2)
                     {
                         cmdText = "SELECT anrede,vorname,name,inTimeEx,outTimeEx,comment,work2,id,behandler,raum,todo FROM planer WHERE behandler = @p0 AND inTimeEx <= '" + dt.ToString("u") + "' AND outTimeEx >= '" + dt.ToString("u") + "'";
                         aValues = new object[] { sNameFrom };
                     }
-                    if (toDisplay == DB_Connect.ToDisplay.Kunden)
+                    if (toDisplay == DB_Connect.ToDisplay.Mode_3)
                     {
                         cmdText = "SELECT anrede,vorname,name,inTimeEx,outTimeEx,comment,work2,id,behandler,raum,todo FROM planer WHERE name = @p0 AND vorname = @p1 AND anrede = @p2 AND inTimeEx <= '" + dt.ToString("u") + "' AND outTimeEx >= '" + dt.ToString("u") + "'";
                         aValues = new object[] { sNameToMatch2, sVornameToMatch2, sAnredeToMatch2 };
