@@ -708,7 +708,7 @@ namespace Raumplaner2
                     SQLiteCommand cmd = new SQLiteCommand(cmdText, conn);
                     AddParameters(cmd, new object[] { name, vorname, anrede, id, dtInWant.ToString("u"), dtOutWant.ToString("u") });
                     cmd.ExecuteNonQuery();
-                    SQLiteDataReader rdr = cmd.ExecuteReader(CommandBehavior.SingleResult);
+                    using SQLiteDataReader rdr = cmd.ExecuteReader(CommandBehavior.SingleResult);
                     while (rdr.Read())
                     {
                         // Columns 5 and 6 of SELECT * are inTimeEx and outTimeEx in the CREATE
@@ -749,7 +749,7 @@ namespace Raumplaner2
                     SQLiteCommand cmd = new SQLiteCommand(cmdText, conn);
                     AddParameters(cmd, new object[] { sSelectedMember });
                     cmd.ExecuteNonQuery();
-                    SQLiteDataReader rdr = cmd.ExecuteReader(CommandBehavior.SingleResult);
+                    using SQLiteDataReader rdr = cmd.ExecuteReader(CommandBehavior.SingleResult);
                     while (rdr.Read())
                     {
                         dtRetValue = Convert.ToDateTime(rdr.GetString(0));

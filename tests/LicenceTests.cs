@@ -1,0 +1,56 @@
+using System;
+using System.Data.SQLite;
+using Raumplaner2;
+using Xunit;
+
+public class LicenceTests
+{
+    [Fact]
+    public void AStoredLicenceIsReadBackOnlyWithItsPassword()
+    {
+        string sFile = TestDb.NewFile();
+        SqliteLicence licence = new SqliteLicence();
+        licence.Fill(sFile, "geheim");
+        licence.SetLicence(3, new DateTime(2026, 12, 13), ProgramLicenceModel.Premium);
+
+        SqliteLicence again = new SqliteLicence();
+        again.Fill(sFile, "geheim");
+        int nVersion = 0;
+        ProgramLicenceModel model = ProgramLicenceModel.Free;
+        again.GetInfo(ref nVersion, ref model);
+        Assert.Equal(3, nVersion);
+        Assert.Equal(ProgramLicenceModel.Premium, model);
+
+        Assert.Throws<SQLiteException>(() => new SqliteLicence().Fill(sFile, "falsch"));
+    }
+
+    [Fact]
+    public void ANewLicenceFileLeavesTheValuesAsTheyWere()
+    {
+        SqliteLicence licence = new SqliteLicence();
+        licence.Fill(TestDb.NewFile(), "geheim");
+        int nVersion = 0;
+        ProgramLicenceModel model = ProgramLicenceModel.Free;
+
+        licence.GetInfo(ref nVersion, ref model);
+
+        Assert.Equal(0, nVersion);
+        Assert.Equal(ProgramLicenceModel.Free, model);
+    }
+
+    [Fact]
+    public void TheDatabaseOpensWithTheNewPasswordOnly()
+    {
+        string sFile;
+        DB_Connect db = TestDb.NewDb(out sFile);
+        db.RoomAdd("Raum 1", "", "");
+
+        db.SetPassword("neu");
+
+        DB_Connect reopened = new DB_SQLite();
+        // MainWindow reports a wrong password for any code but 1 ("table already exists").
+        Assert.NotEqual(1, Assert.Throws<SQLiteException>(() => reopened.Fill(sFile, "")).ErrorCode);
+        Assert.Equal(1, Assert.Throws<SQLiteException>(() => reopened.Fill(sFile, "neu")).ErrorCode);
+        Assert.Equal("Raum 1", reopened.GetRoomsAsList()[0]);
+    }
+}
