@@ -107,8 +107,8 @@ namespace Raumplaner2
 
             try
             {
-                // The connection string is not rebuilt here. The file is therefore opened with the
-                // password from the last SetDbName and then re-keyed to sPassword. Errors are
+                // The file is opened with the password from the last SetDbName and re-keyed to
+                // sPassword; then the connection string takes the new password. Errors are
                 // swallowed, and by then m_sPassword already holds the new value.
                 using (SQLiteConnection con = new SQLiteConnection(m_sConnentionString))
                 {
@@ -116,6 +116,7 @@ namespace Raumplaner2
                     con.ChangePassword(sPassword);
                     con.Close();
                 }
+                SetDbName(m_DBFile, sPassword);
             }
             catch (Exception)
             {

@@ -46,6 +46,7 @@ public class LicenceTests
         db.RoomAdd("Raum 1", "", "");
 
         db.SetPassword("neu");
+        Assert.Equal("Raum 1", db.GetRoomsAsList()[0]);
 
         DB_Connect reopened = new DB_SQLite();
         // MainWindow reports a wrong password for any code but 1 ("table already exists").
