@@ -85,7 +85,6 @@ public class BookingTests
         AddBooking(db, "Lang", 9, 10, "alt");
         int nId = IdOf(db, "alt");
 
-        db.ModifyOutdate(nId, Day.AddHours(13), Day.AddHours(14));
         db.ModifyOutdate(nId, "Raum 2", Day.AddHours(13), Day.AddHours(14), DB_Connect.ToDisplay.Mode_1);
         db.ModifyOutdate(nId, "Weiss, Eva, Frau", Day.AddHours(13), Day.AddHours(14), DB_Connect.ToDisplay.Mode_2);
         db.ModifyOutdate(nId, "Kurz, Karl, Herr", Day.AddHours(15), Day.AddHours(16), DB_Connect.ToDisplay.Mode_3);
