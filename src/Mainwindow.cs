@@ -121,12 +121,14 @@ namespace Raumplaner2
                         try
                         {
                             m_sPassword = m_db_connectDB.GetPassword();
-                            if (m_sPassword.Length > 0)
-                            {
-                                DbLogin dbLogin_SQLite = new DbLogin();
-                                dbLogin_SQLite.ShowDialog();
-                                m_sPassword = dbLogin_SQLite.m_sPassword;
-                            }
+                            m_db_connectDB.Fill(db, m_sPassword);
+                        }
+                        // 1: tables exist, 14: cannot open; any other code: the file is password protected.
+                        catch (System.Data.SQLite.SQLiteException ex) when (ex.ErrorCode != 1 && ex.ErrorCode != 14)
+                        {
+                            DbLogin dbLogin_SQLite = new DbLogin();
+                            dbLogin_SQLite.ShowDialog();
+                            m_sPassword = dbLogin_SQLite.m_sPassword;
                         }
                         catch (System.Data.SQLite.SQLiteException)
                         {
@@ -461,6 +463,10 @@ namespace Raumplaner2
         }
         private void ToogleMenuItemBehandlerPatient()
         {
+            if (myFrameRendererDay.m_BehandlerKunde == DB_Connect.BehandlerKunde.Behandler)
+                rbBehandler.IsChecked = true;
+            else
+                rbPatient.IsChecked = true;
         }
         public void DoRoom()
         {
@@ -739,7 +745,7 @@ namespace Raumplaner2
             //reset layout transform
             this.myFrameRendererDay.LayoutTransform = null;
 
-            Size size = new Size(myFrameRendererDay.ActualWidth + 50, myFrameRendererDay.Height);
+            Size size = new Size(myFrameRendererDay.ActualWidth + 50, myFrameRendererDay.ActualHeight);
             myFrameRendererDay.Measure(size);
             myFrameRendererDay.Arrange(new Rect(size));
 
@@ -774,7 +780,7 @@ namespace Raumplaner2
                 //reset layout transform
                 this.myFrameRendererDay.LayoutTransform = null;
 
-                Size size = new Size(myFrameRendererDay.ActualWidth + 50, myFrameRendererDay.Height);
+                Size size = new Size(myFrameRendererDay.ActualWidth + 50, myFrameRendererDay.ActualHeight);
                 myFrameRendererDay.Measure(size);
                 myFrameRendererDay.Arrange(new Rect(size));
 

@@ -676,6 +676,8 @@ namespace Raumplaner2
 				sMember = he.Member();
 			}
 
+            // Set again below only while the mouse is over a booking.
+            m_HolidaysAndEventsDuringMouseOver = null;
             // With no row under the mouse the tooltip is left as it was.
             if (sName.Length > 0)
             {

@@ -195,13 +195,13 @@ namespace Raumplaner2 {
 
 
             // schreibe den gewünschten DB_Mode in 
-            // settings.MySql_activ == true;
-            if (m_bMySql != radioButtonDB_Sqlite.IsChecked) {
+            // settings.MySql_activ
+            if (m_bMySql != radioButton_DB_MySql.IsChecked) {
                 MessageBoxResult rs = MessageBox.Show("Wollen Sie den Datenbank-Typ beim nächsten Start wirklich ändern ?\r\n\r\ndies erfordert einen Restart", "Bestätigung",
                    MessageBoxButton.YesNo,
                    MessageBoxImage.Question, MessageBoxResult.Cancel);
                 if (rs == MessageBoxResult.Yes) {
-                    settings.MySql_activ = true;
+                    settings.MySql_activ = radioButton_DB_MySql.IsChecked == true;
                     // Saved before the restart so that the new process reads the new database
                     // mode.
                     SettingsLocal.Save(settings); // damit bekommt Mainwindow das richtige mit ....
