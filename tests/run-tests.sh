@@ -69,5 +69,7 @@ GRANT ALL ON $PLANNER_MYSQL_DB.* TO '$PLANNER_MYSQL_USER'@'127.0.0.1';
 SQL
 
 rc=0
-dotnet test "$ROOT/tests/Planner.Tests.csproj" "$@" || rc=$?
+# The tests run in the practice's own time zone (not UTC), so that a mix-up of
+# local and UTC times shows.
+TZ=Europe/Berlin dotnet test "$ROOT/tests/Planner.Tests.csproj" "$@" || rc=$?
 exit "$rc"
