@@ -139,13 +139,13 @@ namespace Raumplaner2
                         while (reader.Read())
                         {
                             dt_in = Convert.ToDateTime(reader.GetString(0));
-                            string sTmp = reader.GetString(1);
+                            string sTmp = reader.GetMySqlDateTime(1).IsValidDateTime ? reader.GetString(1) : string.Empty;
                             if (sTmp == string.Empty)
                                 dt_out = DateTime.MinValue;
                             else
                                 dt_out = Convert.ToDateTime(sTmp);
                             comment = Convert.ToString(reader.GetString(2));
-                            id = reader.GetInt16(3);
+                            id = reader.GetInt32(3);
 
                             ProjectData project = new ProjectData();
                             project.Set(dt_in, dt_out, comment, id);
@@ -164,6 +164,7 @@ namespace Raumplaner2
             }
             catch (Exception)
             {
+                throw;
             }
             return ProjectList;
         }
@@ -303,7 +304,7 @@ namespace Raumplaner2
                     Param("@color", color),
                     Param("@company_start", iCompanyStart),
                     Param("@company_end", iCompanyEnd),
-                    Param("@birthday", dtBirthday.ToString()),
+                    Param("@birthday", dtBirthday),
                     Param("@stat", sStatistic));
             }
             catch (Exception)
@@ -517,7 +518,8 @@ namespace Raumplaner2
             {
                 string sDo;
                 sDo = "insert into room (name,city,street) values (@name,@city,@street);";
-                this.DoMySqlCommand(sDo, Param("@name", name), Param("@city", city), Param("@street", street));
+                if (!this.DoMySqlCommand(sDo, Param("@name", name), Param("@city", city), Param("@street", street)))
+                    return false;
             }
             catch (Exception)
             {
@@ -665,10 +667,8 @@ namespace Raumplaner2
         ///      |          +++++++|    |          |
         ///      |          +++++++|    |          |
         /// 
-        /// -Wenn die Startzeit innerhalb des DS der Datenbank liegt (wie oben beschrieben)
-        ///  OUT_der_ds_von_datenbank > IN_der_datensatz_des_users > IN_der_ds_von_datenbank
-        /// -Wenn die Endzeit innerhalb des DS der Datenbank liegt
-        ///  OUT_der_datensatz_des_users > IN_der_ds_von_datenbank && OUT_der_datensatz_des_users < OUT_der_ds_von_datenbank 
+        /// -Wenn sich beide Zeiträume überschneiden (auch bei gleichen Zeiten oder wenn der DS des Users den der Datenbank umschließt)
+        ///  IN_der_datensatz_des_users < OUT_der_ds_von_datenbank && OUT_der_datensatz_des_users > IN_der_ds_von_datenbank
         /// 
         /// </summary>
         /// <param name="anrede">Anrede</param>
@@ -690,9 +690,7 @@ namespace Raumplaner2
                     "vorname = @vorname AND " +
                     "anrede = @anrede AND " +
                     "(id <> @id) AND (" +
-                    "(@inWant > inTimeEx AND @inWant < outTimeEx)" +
-                    " OR " +
-                    "(@outWant > inTimeEx AND @outWant < outTimeEx )" +
+                    "(@inWant < outTimeEx AND @outWant > inTimeEx)" +
                     ")";
 
                 using (MySqlConnection myConnection = new MySqlConnection(this.m_sConnentionString))
@@ -830,8 +828,9 @@ namespace Raumplaner2
         {
             try
             {
-                string sDo = "UPDATE membernames SET  image = LOAD_FILE(@image)WHERE name = @name AND vorname = @vorname AND anrede = @anrede";
-                this.DoMySqlCommand(sDo, Param("@image", sImage), Param("@name", name), Param("@vorname", vorname), Param("@anrede", anrede));
+                string sDo = "UPDATE membernames SET  image = @image WHERE name = @name AND vorname = @vorname AND anrede = @anrede";
+                if (!this.DoMySqlCommand(sDo, new MySqlParameter("@image", System.IO.File.Exists(sImage) ? System.IO.File.ReadAllBytes(sImage) : (object)DBNull.Value), Param("@name", name), Param("@vorname", vorname), Param("@anrede", anrede)))
+                    return false;
             }
             catch (Exception e)
             {
@@ -854,7 +853,7 @@ namespace Raumplaner2
             string sVorname = string.Empty;
             string sName = string.Empty;
             string sDo = string.Empty;
-            if (sFullName.Count() > 1)
+            if (sFullName.Count() > 2)
             {
                 sAnrede = sFullName[2].Trim();
                 sVorname = sFullName[1].Trim();
@@ -922,7 +921,8 @@ namespace Raumplaner2
             try
             {
                 string sDo = "UPDATE planer SET  comment = @comment WHERE id = @id";
-                this.DoMySqlCommand(sDo, Param("@comment", sComment), Param("@id", nID));
+                if (!this.DoMySqlCommand(sDo, Param("@comment", sComment), Param("@id", nID)))
+                    return false;
             }
             catch (Exception e)
             {
@@ -1040,7 +1040,7 @@ namespace Raumplaner2
                             try
                             {
                                 string[] sFullName = sBehandler.Split(new Char[] { ',' });
-                                if (sFullName.Count() > 1)
+                                if (sFullName.Count() > 2)
                                 {
                                     sAnrede = sFullName[2];
                                     sVorname = sFullName[1];
@@ -1319,7 +1319,8 @@ namespace Raumplaner2
         /// <summary>
         /// UPDATE und INSERT mit Parametern
         /// </summary>
-        private void DoMySqlCommand(string sDo, params MySqlParameter[] parameters)
+        /// <returns>false, wenn die Transaktion fehlgeschlagen ist</returns>
+        private bool DoMySqlCommand(string sDo, params MySqlParameter[] parameters)
         {
             try
             {
@@ -1336,7 +1337,9 @@ namespace Raumplaner2
             catch (Exception)
             {
                 MessageBox.Show("Die Transaktion ist leider fehlgeschlagen", "", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
             }
+            return true;
         }
 
         /* -------------------------------------------------------------------------------------- */

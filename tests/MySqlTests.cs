@@ -114,7 +114,23 @@ public class MySqlTests
         DateTime foundStart = DateTime.MinValue, foundEnd = DateTime.MinValue;
         Assert.True(db.HasDoubleEntriesAndNotItself("Herr", "Max", "Zorn", nine.AddMinutes(30), nine.AddMinutes(90), ref foundStart, ref foundEnd, -1));
         Assert.Equal((nine, nine.AddHours(1)), (foundStart, foundEnd));
+        Assert.True(db.HasDoubleEntriesAndNotItself("Herr", "Max", "Zorn", nine, nine.AddHours(1), ref foundStart, ref foundEnd, -1));
+        Assert.True(db.HasDoubleEntriesAndNotItself("Herr", "Max", "Zorn", nine.AddMinutes(-30), nine.AddHours(2), ref foundStart, ref foundEnd, -1));
         Assert.False(db.HasDoubleEntriesAndNotItself("Herr", "Max", "Zorn", nine.AddMinutes(30), nine.AddMinutes(90), ref foundStart, ref foundEnd, first.id));
         Assert.False(db.HasDoubleEntriesAndNotItself("Herr", "Max", "Zorn", nine.AddHours(1), nine.AddHours(2), ref foundStart, ref foundEnd, -1));
+    }
+
+    [Fact]
+    public void AllBookingsAreReadOrTheReadFails()
+    {
+        DateTime nine = new DateTime(2026, 12, 13, 9, 0, 0);
+        Book("Zorn", nine, nine.AddHours(1), "erster");
+        // An open booking as Add stores it (outTimeEx ''), with an id above 32767.
+        Exec("INSERT INTO planer (id,name,fromgroup,inTimeEx,outTimeEx,comment) VALUES (40000,'Alt','1',@p0,'','offen')", nine.AddHours(2).ToString("u"));
+        var all = db.GetData(DateTime.MinValue, DateTime.MaxValue).Cast<DB_MySql.ProjectData>().Select(p => (p.id, p.dtIn, p.dtOut));
+        Assert.Equal(new[] { (1, nine, nine.AddHours(1)), (40000, nine.AddHours(2), DateTime.MinValue) }, all);
+
+        Exec("INSERT INTO planer (name,fromgroup,inTimeEx,outTimeEx,comment) VALUES ('Leer','1',NULL,NULL,'')");
+        Assert.ThrowsAny<Exception>(() => db.GetData(DateTime.MinValue, DateTime.MaxValue));
     }
 }
