@@ -112,10 +112,10 @@ namespace Raumplaner2
             drawingContext.DrawRectangle(m_brLightGray, null, new Rect(rcToDraw.X, g_rcUserInfo.Height + rcToDraw.Y,
                                                                         rcToDraw.Width, g_rcUserInfo.Height));    //header Fläche darüber
 
-            // The strip covers two months from the first of the selected month, e.g. January and
-            // February 2024 give 31 + 29 = 60 columns. The column width comes from iMonthToDisplay
-            // months instead.
-            int iNoOfDays = GetNoOfDaysInMonth(dtDateSelected, 2);
+            // The strip covers iMonthToDisplay months from the first of the selected month, e.g.
+            // January and February 2024 give 31 + 29 = 60 columns, the same count the column width
+            // is divided by.
+            int iNoOfDays = GetNoOfDaysInMonth(dtDateSelected, iMonthToDisplay);
             DateTime dtDay = dtThisMonth;
 
             Rect rcUser = new Rect(new Point(g_rcUserInfo.Right + rcToDraw.X, g_rcUserInfo.Top + rcToDraw.Y),

@@ -237,14 +237,16 @@ namespace Raumplaner2
 
             try
             {
-                // Members are reloaded on every render. Any exception ends the draw silently,
-                // leaving a partial picture.
+                // Members are reloaded on every render. Any exception ends the draw, and its
+                // message is written at the top left over the partial picture.
                 m_alMember = m_db_connectDB.GetMembersInGroup(g_sAll, true, m_bShowAsc);
 
                 DrawDay(drawingContext, m_dtFrom);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                drawingContext.DrawText(new FormattedText("Fehler: " + ex.Message, System.Globalization.CultureInfo.CurrentUICulture,
+                    FlowDirection.LeftToRight, new Typeface("Verdana"), 10, System.Windows.Media.Brushes.Red), new Point(5, 0));
             }
         }
 
@@ -316,7 +318,7 @@ namespace Raumplaner2
                 }
                 
                 // SelectedDate.Value throws when no date is selected, and the catch below ends the
-                // action without a dialog.
+                // action with the error's message instead of the dialog.
                 AddEvent addEvent = new AddEvent(m_MainWindow, m_db_connectDB, m_MainWindow.dateToShow.SelectedDate.Value, he);
                 addEvent.ShowDialog();
                 if (addEvent.DialogResult.HasValue)
@@ -331,6 +333,7 @@ namespace Raumplaner2
             }
             catch (Exception ex)
             {
+                System.Windows.MessageBox.Show("Fehler: " + ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
 		}
@@ -387,6 +390,7 @@ namespace Raumplaner2
             }
             catch (Exception ex)
             {
+                System.Windows.MessageBox.Show("Fehler: " + ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
         }
@@ -500,8 +504,10 @@ namespace Raumplaner2
                     {
                         iRowKeep = iRowNew;
                         // Rows 0 and 1 are the top band and the hour scale, so only rows 2 to
-                        // count+1 are accepted. Outside that range the ghost keeps its last row.
-                        if (iRowKeep > 1 && iRowKeep <= m_alMember.Count + 1)
+                        // count+1 of the shown rows of this mode are accepted. Outside that range
+                        // the ghost keeps its last row.
+                        if (iRowKeep > 1 && iRowKeep <= (m_ToDisplay == DB_Connect.ToDisplay.Mode_1 ? m_RoomEventAndWhat.Count :
+                                                         m_ToDisplay == DB_Connect.ToDisplay.Mode_2 ? m_BehandlerEventAndWhat.Count : m_MemberEventAndWhat.Count) + 1)
                         {
                             // Example with H=17 and row 4: 69, one pixel below the row top.
                             dYOffset = (g_iUserRowHeight * iRowKeep) + 1;
@@ -567,7 +573,20 @@ namespace Raumplaner2
 					MessageBoxResult yesno = System.Windows.MessageBox.Show("Achtung: wollen Sie wirklich die Zeile ändern von:\n"  + sMember + " auf: " + sTest, "", MessageBoxButton.YesNoCancel, MessageBoxImage.Question, MessageBoxResult.Cancel);
                     if (yesno == MessageBoxResult.Yes)
                     {
-                        m_db_connectDB.ModifyOutdate(m_HolidaysAndEventsEx.id(), sTest, dtThis, dtNew, m_ToDisplay);
+                        System.DateTime dtFoundStart = DateTime.MinValue;
+                        System.DateTime dtFoundEnd = DateTime.MinValue;
+
+                        // Same overlap test as for a move in the same row, for the person the
+                        // booking has after the move: in the person mode that is the new row.
+                        if (TestAlreadyOcupied(m_HolidaysAndEventsExStart.id(), m_ToDisplay == DB_Connect.ToDisplay.Mode_3 ? sTest : m_HolidaysAndEventsExStart.Member(), dtThis, dtNew, ref dtFoundStart, ref dtFoundEnd))
+                        {
+                            System.Windows.MessageBox.Show("Achtung: hier wurde ein über-lappender Datensatz gefunden !\nDer Eintrag konnte nicht vorgenommen werden !\nvorgeschlagen: " + dtThis.ToShortTimeString() + " - " + dtNew.ToShortTimeString() + "\nbesetzt: " + dtFoundStart.ToShortTimeString() + " - " + dtFoundEnd.ToShortTimeString(),
+                                "", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        }
+                        else
+                        {
+                            m_db_connectDB.ModifyOutdate(m_HolidaysAndEventsEx.id(), sTest, dtThis, dtNew, m_ToDisplay);
+                        }
 						Show(m_dtFrom);
                     }
                 }
@@ -650,7 +669,7 @@ namespace Raumplaner2
             )
         {
             Point pt = System.Windows.Input.Mouse.GetPosition(this);
-            sName = GetNameFromYPoint((int)pt.Y, true);
+            sName = GetNameFromYPoint((int)pt.Y, false);
             System.DateTime dt = GetTimeOutOfPos(pt);
             return dt;
         }
@@ -729,6 +748,7 @@ namespace Raumplaner2
         public void SetVerticalOffset(double offset)
         {
             this.offset.Y = offset;
+            this.InvalidateArrange();
         }
 
         public bool CanVerticallyScroll { get; set; }
@@ -736,7 +756,7 @@ namespace Raumplaner2
 
         protected override Size ArrangeOverride(Size finalSize)
         {
-            this.VisualOffset = new Vector(0, -200);
+            this.VisualOffset = new Vector(-offset.X, -offset.Y);
             base.ArrangeOverride(finalSize);
 
 
@@ -1124,12 +1144,11 @@ namespace Raumplaner2
 
 
                     // dX2 - dX1 - 2 leaves a 2 px gap between neighbouring bars. A booking shorter
-                    // than 2 px of scale gives a negative width, Rect throws, and the catch in
-                    // OnRender ends the rest of that draw.
+                    // than 2 px of scale gets width 0, since Rect throws on a negative width.
                     Rect rcUserInfo = new Rect(
                             dX1,
                             dY,
-                            dX2 - dX1 - 2,
+                            Math.Max(dX2 - dX1 - 2, 0),
                             g_rcUserInfo.Height - 1);
 
                     System.Windows.Media.Brush brush = null;
@@ -1175,7 +1194,7 @@ namespace Raumplaner2
                     Rect rcUserInfo = new Rect(
                             dX1,
                             dY,
-                            dX2 - dX1 - 2,
+                            Math.Max(dX2 - dX1 - 2, 0),
                             g_rcUserInfo.Height - 1);
 
                     System.Windows.Media.Brush brush = null;
@@ -1221,7 +1240,7 @@ namespace Raumplaner2
                     Rect rcUserInfo = new Rect(
                             dX1,
                             dY,
-                            dX2 - dX1 - 2,
+                            Math.Max(dX2 - dX1 - 2, 0),
                             g_rcUserInfo.Height - 1);
 
                     System.Windows.Media.Brush brush = null;
@@ -1277,10 +1296,10 @@ namespace Raumplaner2
                 // Maps a y position to an index into the row list of the current mode. With row
                 // height H the k-th shown row covers y from (k+2)*H to (k+3)*H, and the division
                 // gives k. bMinus1 then subtracts one more. Example, H=17 and Y=60: (60-17)/17 - 1
-                // = 1.53, so the index is 1, or 0 with bMinus1. An index outside the list,
-                // including a negative one from the header area, throws and comes back as an empty
-                // string.
-                int iNr = (int)((
+                // = 1.53, so the index is 1, or 0 with bMinus1. Floor keeps the hour scale band
+                // above the first row negative. An index outside the list, including a negative
+                // one from the header area, throws and comes back as an empty string.
+                int iNr = (int)Math.Floor((
 						y - (double)g_rcUserInfo.Height) / (double)g_rcUserInfo.Height - 1) - minus;
 
                 if (m_ToDisplay == DB_Connect.ToDisplay.Mode_1)

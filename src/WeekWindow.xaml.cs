@@ -17,8 +17,8 @@ namespace Raumplaner2
         public DB_Connect m_db_connectDB;
 
         /// <summary>
-        /// Placeholder put at index 0 of both filter combo boxes, and passed as both filters when
-        /// the date changes.
+        /// Placeholder put at index 0 of both filter combo boxes. As a filter it stands for no
+        /// filter.
         /// </summary>
         String sAll =  "*** Alle ***";
         ArrayList m_alTherapeut = new ArrayList();
@@ -35,11 +35,11 @@ namespace Raumplaner2
         }
 
         /// <summary>
-        /// Any date change resets both filters to sAll, whatever the combo boxes currently show.
+        /// A date change keeps the filters the combo boxes show.
         /// </summary>
         private void calendar_SelectedDatesChanged(object sender, SelectionChangedEventArgs e)
         {
-            ShowFramRendererWeek(sAll, sAll);
+            ShowFramRendererWeek((string)cbTherapeut.SelectedItem ?? sAll, (string)cbRaum.SelectedItem ?? sAll);
         }
 
         private void CalendarMarkWeek(DateTime dt)
@@ -131,6 +131,7 @@ namespace Raumplaner2
             }
             catch (Exception ex)
             {
+                MessageBox.Show("Fehler: " + ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
         }

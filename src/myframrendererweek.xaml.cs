@@ -50,6 +50,9 @@ namespace Raumplaner2
             // Controls the granularity of the alarm. 
             dispatcherTimer.Interval = new TimeSpan(0, 1, 0);
             dispatcherTimer.Start();
+            // Stopped while the control is out of the tree, so a closed window is not kept alive.
+            Unloaded += (o, e) => dispatcherTimer.Stop();
+            Loaded += (o, e) => dispatcherTimer.Start();
 
             try
             {
@@ -76,12 +79,12 @@ namespace Raumplaner2
 
             DateTime dtMonday = cn.PrevMonday(m_dtFromDate);
 
-            double dPanelOneDayWidth = (_size.Width - m_iLeftSide) / 7.0f;
-            dPanelOneDayWidth = System.Math.Truncate(dPanelOneDayWidth);
+            // Same columns as DrawWeekBG: they start right of the user area and the time column.
+            double dPanelOneDayWidth = GetPanelOneDayWidth();
 
             
-            double dDayOfWeek = point.X / dPanelOneDayWidth;
-            m_dtSelectedDay = dtMonday + new TimeSpan((int)dDayOfWeek - 1, 0, 0, 0);
+            double dDayOfWeek = (point.X - m_iLeftSide - g_rcUserInfo.Width) / dPanelOneDayWidth;
+            m_dtSelectedDay = dtMonday + new TimeSpan((int)dDayOfWeek, 0, 0, 0);
 
             this.Show(m_dtFromDate, m_sTherapeut, m_sRaum);
 
@@ -94,8 +97,9 @@ namespace Raumplaner2
             {
                 this.DrawWeek(drawingContext);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                drawingContext.DrawText(new FormattedText("Fehler: " + ex.Message, CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface("Verdana"), 10, Brushes.Red), new Point(5, 0));
             }
             base.OnRender(drawingContext);
         }
@@ -239,13 +243,13 @@ namespace Raumplaner2
             double dTop = m_db_connectDB.ConvertToUniversalTime(he.From()).Hour + 
                 ((double)he.From().Minute) / 60 - m_iFromHour +
                 0;
-            double dTop1 = 20 + _size.Height * dTop / 11.2;
+            double dTop1 = 20 + _size.Height * dTop / (iHoursToDisplay + 1);
             TimeSpan ts1 = he.To() - he.From(); 
 
             double dHeightFactor = ts1.TotalMinutes / ((iHoursToDisplay + 1) * 60);
             double dHeightRectangle = dHeightFactor * _size.Height -1;
             
-            Rect rc = new Rect(dLeft + 2, dTop1 + 1, dWidth - 4, dHeightRectangle - 3);
+            Rect rc = new Rect(dLeft + 2, dTop1 + 1, dWidth - 4, Math.Max(dHeightRectangle - 3, 0));
             
             SolidColorBrush solidcolorbrush = new SolidColorBrush(he.color());
             solidcolorbrush.Opacity = (m_db_connectDB.ConvertToUniversalTime(he.To()) < System.DateTime.Now) ? dOpacityInPast : ((double)1.0f); 
