@@ -46,13 +46,11 @@ namespace Raumplaner2
 
         /// <summary>
         /// Opens with the current connection string, which still holds the password the file was
-        /// opened with, then re-keys the file to sPassword. m_sPassword is set before the attempt,
-        /// and any failure is ignored.
+        /// opened with, then re-keys the file to sPassword; then the connection string and
+        /// m_sPassword take the new password. Any failure is ignored, and the old password stays.
         /// </summary>
         public void SetPassword(string sPassword)
         {
-            this.m_sPassword = sPassword;
-
             try
             {
                 using (SQLiteConnection cnn = new SQLiteConnection(m_sConnentionString))
@@ -61,6 +59,7 @@ namespace Raumplaner2
                     cnn.ChangePassword(sPassword);
                     cnn.Close();
                 }
+                this.SetDbName(this.m_DBFile, sPassword);
             }
             catch (Exception)
             {
@@ -312,15 +311,15 @@ namespace Raumplaner2
                 using (SQLiteConnection cnn = new SQLiteConnection(m_sConnentionString))
                 {
                     cnn.Open();
-                    SQLiteCommand cmd = new SQLiteCommand(sSelect, cnn);
+                    using SQLiteCommand cmd = new SQLiteCommand(sSelect, cnn);
                     cmd.Parameters.Add(Param("@name", sSelectedMember));
                     cmd.ExecuteNonQuery();
-                    SQLiteDataReader reader = cmd.ExecuteReader(CommandBehavior.SingleResult);
+                    using SQLiteDataReader reader = cmd.ExecuteReader(CommandBehavior.SingleResult);
                     while (reader.Read())
                     {
-                        // Unlike GetData, no ToUniversalTime follows, so the value comes back
-                        // shifted to local time.
-                        inTime = Convert.ToDateTime(reader.GetString(0));
+                        // As in GetData, ToUniversalTime gives back the clock value that Add
+                        // wrote.
+                        inTime = Convert.ToDateTime(reader.GetString(0)).ToUniversalTime();
                         break;
                     }
                     cnn.Close();
@@ -398,7 +397,7 @@ namespace Raumplaner2
             string sN1 = string.Empty;
             string s = string.Empty;
 
-            if (sN.Count() > 1)
+            if (sN.Count() > 2)
             {
                 sA = sN[2].Trim();
                 sV = sN[1].Trim();
@@ -476,8 +475,7 @@ namespace Raumplaner2
         /// <summary>
         /// MinValue together with MaxValue selects every row; any other pair filters inTimeEx with
         /// BETWEEN, inclusive at both ends. Rows come ordered by start, and open bookings are
-        /// returned with dtOut = MinValue. On any failure the rows read so far are returned,
-        /// possibly none.
+        /// returned with dtOut = MinValue. A failure is passed on to the caller.
         /// </summary>
         public ArrayList GetData(DateTime dtStart, DateTime dtEnd)
         {
@@ -528,7 +526,7 @@ namespace Raumplaner2
                             }
 
                             string s2 = Convert.ToString(reader.GetString(2));
-                            int nID = reader.GetInt16(3);
+                            int nID = reader.GetInt32(3);
 
                             ProjectData pd = new ProjectData();
                             pd.Set(dtIn, dtOut, s2, nID);
@@ -539,8 +537,9 @@ namespace Raumplaner2
                     cnn.Close();
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                throw e;
             }
 
             return al;
@@ -558,7 +557,7 @@ namespace Raumplaner2
 
         /// <summary>
         /// The three dates are inserted using the default DateTime.ToString of the current culture,
-        /// not the "u" pattern used for planer. Any failure is swallowed.
+        /// not the "u" pattern used for planer. A failure is passed on to the caller.
         /// </summary>
         public void AddMember(
             string anrede,
@@ -616,8 +615,9 @@ namespace Raumplaner2
                     Param("@password", password),
                     Param("@stat", sStatistic));
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                throw e;
             }
         }
 
@@ -658,8 +658,8 @@ namespace Raumplaner2
                 {
                     string s;
                     if (sGroupToMatch.Length == 0)
-                        s = "SELECT name,inTimeEx,outTimeEx,comment,work2 FROM planer WHERE inTimeEx BETWEEN '" + dtFrom.ToString("u") + "' AND '" + dtTo.ToString("u")
-                            + "''";
+                        s = "SELECT anrede,vorname,name,inTimeEx,outTimeEx,comment,work2,id,behandler,raum,todo FROM planer WHERE inTimeEx BETWEEN '" + dtFrom.ToString("u") + "' AND '" + dtTo.ToString("u")
+                            + "'";
 
                     else
                         s = "SELECT anrede,vorname,name,inTimeEx,outTimeEx,comment,work2,id,behandler,raum,todo FROM planer WHERE fromgroup = @group"
@@ -685,8 +685,8 @@ namespace Raumplaner2
                                 sVorname = vn = Convert.ToString(reader.GetString(1));
                                 sName = sb = Convert.ToString(reader.GetString(2));
 
-                                dtIn = Convert.ToDateTime(reader.GetString(3));
-                                dtOut = Convert.ToDateTime(reader.GetString(4));
+                                dtIn = Convert.ToDateTime(reader.GetString(3)).ToUniversalTime();
+                                dtOut = Convert.ToDateTime(reader.GetString(4)).ToUniversalTime();
 
                                 s4 = reader.GetString(5);
 
@@ -748,7 +748,7 @@ namespace Raumplaner2
                                 // their leading spaces, which GetColorFromMember trims.
                                 string[] nA = behandler.Split(new[] { ',' });
 
-                                if (nA.Count() > 1)
+                                if (nA.Count() > 2)
                                 {
                                     an = nA[2];
                                     vn = nA[1];
@@ -1535,30 +1535,30 @@ namespace Raumplaner2
         }
 
         /// <summary>
-        /// Reports whether the wanted start or the wanted end lies strictly inside another booking
-        /// of the same person. The row with this id is excluded so that a booking being moved does
-        /// not collide with itself. Only the two endpoints of the wanted range are tested against
-        /// each stored booking. The comparisons are strict, so touching ranges do not count: with a
-        /// stored 10:00–11:00, a wanted 10:30–12:00 is found and a wanted 11:00–12:00 is not. An
-        /// open booking has outTimeEx '' and never matches, because no time text is less than the
-        /// empty string. dtFoundStart and dtFoundEnd are only written when true is returned.
+        /// Reports whether the wanted range overlaps another booking of the same person: the wanted
+        /// start lies before its end and the wanted end after its start. The row with this id is
+        /// excluded so that a booking being moved does not collide with itself. The comparisons
+        /// are strict, so touching ranges do not count: with a stored 10:00–11:00, a wanted
+        /// 10:30–12:00 or 09:00–12:00 is found and a wanted 11:00–12:00 is not. An open booking
+        /// has outTimeEx '' and never matches, because no time text is less than the empty string.
+        /// dtFoundStart and dtFoundEnd are only written when true is returned.
         /// </summary>
         public bool HasDoubleEntriesAndNotItself(string anrede, string vorname, string name, DateTime dtInWant, DateTime dtOutWant, ref DateTime dtFoundStart, ref DateTime dtFoundEnd, int id)
         {
             try
             {
                 string sExec = "SELECT * FROM planer WHERE name = @name AND vorname = @vorname AND anrede = @anrede AND (id <> '" + id + "') AND ('" + dtInWant.ToString("u")
-                               + "' > inTimeEx AND '" + dtInWant.ToString("u") + "' < outTimeEx OR ('" + dtOutWant.ToString("u") + "' > inTimeEx AND '" + dtOutWant.ToString("u") + "' < outTimeEx ))";
+                               + "' < outTimeEx AND '" + dtOutWant.ToString("u") + "' > inTimeEx)";
 
                 using (SQLiteConnection cnn = new SQLiteConnection(m_sConnentionString))
                 {
                     cnn.Open();
-                    SQLiteCommand cmd = new SQLiteCommand(sExec, cnn);
+                    using SQLiteCommand cmd = new SQLiteCommand(sExec, cnn);
                     cmd.Parameters.Add(Param("@name", name));
                     cmd.Parameters.Add(Param("@vorname", vorname));
                     cmd.Parameters.Add(Param("@anrede", anrede));
                     cmd.ExecuteNonQuery();
-                    SQLiteDataReader reader = cmd.ExecuteReader(CommandBehavior.SingleResult);
+                    using SQLiteDataReader reader = cmd.ExecuteReader(CommandBehavior.SingleResult);
                     while (reader.Read())
                     {
                         // In SELECT *, columns 5 and 6 are inTimeEx and outTimeEx, following the

@@ -103,13 +103,11 @@ namespace Raumplaner2
 
         public override void SetPassword(string sPassword)
         {
-            m_sPassword = sPassword;
-
             try
             {
                 // The file is opened with the password from the last SetDbName and re-keyed to
-                // sPassword; then the connection string takes the new password. Errors are
-                // swallowed, and by then m_sPassword already holds the new value.
+                // sPassword; then the connection string and m_sPassword take the new password.
+                // Errors are swallowed, and the old password stays.
                 using (SQLiteConnection con = new SQLiteConnection(m_sConnentionString))
                 {
                     con.Open();
@@ -247,7 +245,7 @@ namespace Raumplaner2
                             }
 
                             oComment = Convert.ToString(rdr.GetString(2));
-                            oDataId = rdr.GetInt16(3);
+                            oDataId = rdr.GetInt32(3);
 
                             ProjectData pd = new ProjectData();
                             pd.Set(dtIn, dtOut, oComment, oDataId);
@@ -258,9 +256,9 @@ namespace Raumplaner2
                     conn.Close();
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                return arRetVal;
+                throw e;
             }
 
 
@@ -282,13 +280,13 @@ namespace Raumplaner2
                 string sbadd = "insert into membernames (anrede,personalnr,vorname,name,groupname,street,country,zip,city,tel1,tel2,fax,mobile,email,position,stellvertreter1,stellvertreter2,password,color,company_start,company_end,birthday,stat) values ("
                 + "@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13,@p14,@p15,@p16,@p17,@p18,@p19,@p20,@p21,@p22);";
                 // The birthday is stored as current-culture text from ToString(), not in the "u"
-                // format used for booking times. Any failure is swallowed.
+                // format used for booking times. A failure is passed on to the caller.
                 DoSqliteCommand(m_DBFile, sbadd, anrede, personalnr, vorname, name, groupname, street, country, zip, city, tel1,
                     tel2, fax, mobile, email, position, stellvertreter1, stellvertreter2, password, color, iCompanyStart, iCompanyEnd, dtBirthday.ToString(), sStatistic);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                return;
+                throw e;
             }
 
 
@@ -394,8 +392,8 @@ namespace Raumplaner2
             DataTable rtDataTable = null;
             try
             {
-                string cmdText = "SELECT anrede, vorname, name, tel1, mobile, zip, city, street, email, color, image, image_name FROM membernames WHERE name = @p0 ORDER BY 1;";
-                rtDataTable = DoPullData(m_DBFile, cmdText, sMember);
+                string cmdText = "SELECT anrede, vorname, name, tel1, mobile, zip, city, street, email, color, image, image_name FROM membernames WHERE name = @p0 AND vorname = @p1 AND anrede = @p2 ORDER BY 1;";
+                rtDataTable = DoPullData(m_DBFile, cmdText, sMember, sVorname, sAnrede);
             }
             catch (Exception)
             {
@@ -697,16 +695,17 @@ namespace Raumplaner2
         {
             try
             {
-                // A hit means the wanted start or the wanted end lies strictly inside an existing
-                // booking of the same person, with times compared as "u" text. Bookings that only
-                // touch, such as 09:00–10:00 against a wanted 10:00–11:00, do not count. Excluding
-                // id keeps a booking that is being moved from colliding with itself.
-                string cmdText = "SELECT * FROM planer WHERE name = @p0 AND vorname = @p1 AND anrede = @p2 AND (id <> @p3) AND (@p4 > inTimeEx AND @p4 < outTimeEx OR (@p5 > inTimeEx AND @p5 < outTimeEx ))";
+                // A hit means the wanted range and an existing booking of the same person overlap:
+                // the wanted start lies before its end and the wanted end after its start, with
+                // times compared as "u" text. Bookings that only touch, such as 09:00–10:00
+                // against a wanted 10:00–11:00, do not count. Excluding id keeps a booking that is
+                // being moved from colliding with itself.
+                string cmdText = "SELECT * FROM planer WHERE name = @p0 AND vorname = @p1 AND anrede = @p2 AND (id <> @p3) AND (@p4 < outTimeEx AND @p5 > inTimeEx)";
 
                 using (SQLiteConnection conn = new SQLiteConnection(m_sConnentionString))
                 {
                     conn.Open();
-                    SQLiteCommand cmd = new SQLiteCommand(cmdText, conn);
+                    using SQLiteCommand cmd = new SQLiteCommand(cmdText, conn);
                     AddParameters(cmd, new object[] { name, vorname, anrede, id, dtInWant.ToString("u"), dtOutWant.ToString("u") });
                     cmd.ExecuteNonQuery();
                     using SQLiteDataReader rdr = cmd.ExecuteReader(CommandBehavior.SingleResult);
@@ -734,7 +733,7 @@ namespace Raumplaner2
 
         /// <summary>
         /// Returns the start of the first open booking for that surname, or MinValue when none is
-        /// open. Unlike GetData, the parsed time is not passed through ToUniversalTime.
+        /// open. As in GetData, the parsed time is passed through ToUniversalTime.
         /// </summary>
         public override DateTime GetInTimeAndNotOut(string sSelectedMember)
         {
@@ -747,13 +746,13 @@ namespace Raumplaner2
                 using (SQLiteConnection conn = new SQLiteConnection(m_sConnentionString))
                 {
                     conn.Open();
-                    SQLiteCommand cmd = new SQLiteCommand(cmdText, conn);
+                    using SQLiteCommand cmd = new SQLiteCommand(cmdText, conn);
                     AddParameters(cmd, new object[] { sSelectedMember });
                     cmd.ExecuteNonQuery();
                     using SQLiteDataReader rdr = cmd.ExecuteReader(CommandBehavior.SingleResult);
                     while (rdr.Read())
                     {
-                        dtRetValue = Convert.ToDateTime(rdr.GetString(0));
+                        dtRetValue = Convert.ToDateTime(rdr.GetString(0)).ToUniversalTime();
                         return dtRetValue;
 
                     }
@@ -829,7 +828,7 @@ namespace Raumplaner2
             string sName = string.Empty;
             string cmdText = string.Empty;
             object[] aValues = new object[0];
-            if (sSplits.Count() > 1)
+            if (sSplits.Count() > 2)
             {
                 sAnrede = sSplits[2].Trim();
                 sVorname = sSplits[1].Trim();
@@ -987,7 +986,7 @@ namespace Raumplaner2
                     object[] aValues = new object[0];
                     if (sGroupToMatch.Length == 0)
                     {
-                        cmdText = "SELECT name,inTimeEx,outTimeEx,comment,work2 FROM planer WHERE inTimeEx BETWEEN '" + dtFrom.ToString("u") + "' AND '" + dtTo.ToString("u") + "''";
+                        cmdText = "SELECT anrede,vorname,name,inTimeEx,outTimeEx,comment,work2,id,behandler,raum,todo FROM planer WHERE inTimeEx BETWEEN '" + dtFrom.ToString("u") + "' AND '" + dtTo.ToString("u") + "'";
                     }
                     else
                     {
@@ -1026,8 +1025,8 @@ namespace Raumplaner2
                                 sMemberBehandler = sAnredeKunde = Convert.ToString(rdr.GetString(0));
                                 sVornameBehandler = sVornameKunde = Convert.ToString(rdr.GetString(1));
                                 sMemberKunde = Convert.ToString(rdr.GetString(2));
-                                dtIn = Convert.ToDateTime(rdr.GetString(3));
-                                dtOut = Convert.ToDateTime(rdr.GetString(4));
+                                dtIn = Convert.ToDateTime(rdr.GetString(3)).ToUniversalTime();
+                                dtOut = Convert.ToDateTime(rdr.GetString(4)).ToUniversalTime();
                                 sCommentKunde = rdr.GetString(5);
                                 sWork2Kunde = rdr.GetString(6);
                                 nId = rdr.GetInt32(7);
@@ -1083,10 +1082,10 @@ namespace Raumplaner2
                                 // behandler uses the same "name, vorname, anrede" form. Its parts
                                 // go in that order to GetColorFromMember's name, vorname and
                                 // anrede parameters, which trims the space left after each comma.
-                                // Without a comma, the lookup uses the customer's anrede and
+                                // Without three parts, the lookup uses the customer's anrede and
                                 // vorname with an empty name.
                                 string[] sSplits = sBehandler.Split(',');
-                                if (sSplits.Count() > 1)
+                                if (sSplits.Count() > 2)
                                 {
                                     sMemberBehandler = sSplits[2];
                                     sVornameBehandler = sSplits[1];

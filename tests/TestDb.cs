@@ -22,11 +22,13 @@ static class TestDb
         return db;
     }
 
-    // Reads the file directly, for what the storage offers no read of its own.
+    // Reads the file directly, for what the storage offers no read of its own. Times are stored
+    // as "u" text of the clock time; DateTimeKind=Utc reads them back as written, not moved to
+    // the local zone.
     public static DataTable Query(string sFile, string sql)
     {
         DataTable dt = new DataTable();
-        using (SQLiteConnection con = new SQLiteConnection("Data Source=" + sFile + ";Version=3;"))
+        using (SQLiteConnection con = new SQLiteConnection("Data Source=" + sFile + ";Version=3;DateTimeKind=Utc;"))
         using (SQLiteDataAdapter da = new SQLiteDataAdapter(sql, con))
         {
             da.Fill(dt);
