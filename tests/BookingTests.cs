@@ -43,6 +43,7 @@ public class BookingTests
         AddBooking(db, "Lang", 9, 10, "erster");
         AddBooking(db, "Lang", 11, 12, "zweiter");
         db.Add("Frau", "Anna", "Lang", "1", Day.AddDays(1).AddHours(9), Day.AddDays(1).AddHours(10), 0, "morgen", "", "", "", 0, false, "", "", "");
+        TestDb.Exec(sFile, "UPDATE planer SET id = 40000 WHERE comment = 'zweiter'");
 
         ArrayList al = db.GetData(Day, Day.AddHours(23));
 
@@ -54,7 +55,7 @@ public class BookingTests
         Assert.Equal("erster", first.Comment);
         Assert.Equal(Day.AddHours(11), second.dtIn);
         Assert.Equal("zweiter", second.Comment);
-        Assert.NotEqual(first.id, second.id);
+        Assert.Equal(40000, second.id);
     }
 
     [Fact]
@@ -71,6 +72,8 @@ public class BookingTests
         Assert.Equal(Day.AddHours(11), dtEnd);
         // A refused overlap leaves the file writable, as the booking dialog needs for its next try.
         Assert.True(db.ModifyComment(nId, "da"));
+        Assert.True(db.HasDoubleEntriesAndNotItself("Frau", "Anna", "Lang", Day.AddHours(9), Day.AddHours(11), ref dtStart, ref dtEnd, -1));
+        Assert.True(db.HasDoubleEntriesAndNotItself("Frau", "Anna", "Lang", Day.AddHours(8), Day.AddHours(12), ref dtStart, ref dtEnd, -1));
 
         Assert.False(db.HasDoubleEntriesAndNotItself("Frau", "Anna", "Lang", Day.AddHours(11), Day.AddHours(12), ref dtStart, ref dtEnd, -1));
         Assert.False(db.HasDoubleEntriesAndNotItself("Frau", "Anna", "Kurz", Day.AddHours(10), Day.AddHours(12), ref dtStart, ref dtEnd, -1));
@@ -118,6 +121,24 @@ public class BookingTests
         Assert.Equal(DateTime.MinValue, db.GetInTimeAndNotOut("Lang"));
         DataRow row = TestDb.Query(sFile, "SELECT outTimeEx, diff, comment FROM planer").Rows[0];
         Assert.Equal(new object[] { Day.AddHours(12).AddMinutes(30), 16200L, "fertig" }, row.ItemArray);
+    }
+
+    [Fact]
+    public void SqliteExFindsAnOverlapAndThenClosesAnOpenBooking()
+    {
+        string sFile = TestDb.NewFile();
+        SqliteEx db = new SqliteEx();
+        db.Fill(sFile, "");
+        db.Add("Frau", "Anna", "Lang", "1", Day.AddHours(8), DateTime.MinValue, 0, "", "", "", "", 0, false, "", "", "");
+        db.Add("Frau", "Anna", "Lang", "1", Day.AddHours(14), Day.AddHours(15), 0, "da", "", "", "", 0, false, "", "", "");
+        DateTime dtStart = DateTime.MinValue, dtEnd = DateTime.MinValue;
+        Assert.True(db.HasDoubleEntriesAndNotItself("Frau", "Anna", "Lang", Day.AddHours(14), Day.AddHours(15), ref dtStart, ref dtEnd, -1));
+
+        db.ModifyMemberOutdate("Lang", Day.AddHours(12).AddMinutes(30), "fertig");
+
+        Assert.Equal(new object[] { 16200L, "fertig" }, TestDb.Query(sFile, "SELECT diff, comment FROM planer WHERE id = 1").Rows[0].ItemArray);
+        TestDb.Exec(sFile, "UPDATE planer SET id = 40000 WHERE id = 2");
+        Assert.Equal(40000, ((ProjectData)db.GetData(Day, Day.AddDays(1))[1]).id);
     }
 
     [Fact]

@@ -53,5 +53,20 @@ public class LicenceTests
         Assert.NotEqual(1, Assert.Throws<SQLiteException>(() => reopened.Fill(sFile, "")).ErrorCode);
         Assert.Equal(1, Assert.Throws<SQLiteException>(() => reopened.Fill(sFile, "neu")).ErrorCode);
         Assert.Equal("Raum 1", reopened.GetRoomsAsList()[0]);
+
+        // A re-key that fails, here while another connection holds the file, keeps the old password.
+        using (SQLiteConnection con = new SQLiteConnection("Data Source=" + sFile + ";Version=3;Password=neu;"))
+        {
+            con.Open();
+            new SQLiteCommand("BEGIN EXCLUSIVE", con).ExecuteNonQuery();
+            reopened.SetPassword("anders");
+        }
+        Assert.Equal("neu", reopened.GetPassword());
+
+        SqliteEx ex = new SqliteEx();
+        ex.Fill(TestDb.NewFile(), "");
+        ex.RoomAdd("Raum 1", "", "");
+        ex.SetPassword("neu");
+        Assert.Equal("Raum 1", ex.GetRoomsAsList()[0]);
     }
 }

@@ -13,6 +13,7 @@ public class MasterDataTests
         db.SaveMember("Herr", "Otto", "Berg", "0", "0301", "0170", "Weg 1", "Berlin", "10115", "");
         db.SaveMember("Frau", "Eva", "Weiss", "0", "", "", "", "", "", "");
         db.SaveMember("Frau", "Anna", "Lang", "1", "", "", "", "", "", "");
+        db.SaveMember("Herr", "Paul", "Lang", "2", "", "", "", "", "", "");
 
         Assert.Equal(new ArrayList { "Berg", "Weiss" }, db.GetMembersInGroup("0", false, true));
         Assert.Equal(new ArrayList { "Weiss, Eva, Frau", "Berg, Otto, Herr" }, db.GetMembersInGroup("0", true, false));
@@ -20,6 +21,7 @@ public class MasterDataTests
 
         DataRow row = db.GetMemberData("Berg").Rows[0];
         Assert.Equal(new object[] { "Herr", "Otto", "Berg", "0301", "0170", "10115", "Berlin", "Weg 1" }, row.ItemArray[0..8]);
+        Assert.Equal("Anna", ((DataRow)Assert.Single(db.GetMemberData("Frau", "Anna", "Lang").Rows))["vorname"]);
 
         Assert.True(db.ModifyMemberImageName("Herr", "Otto", "Berg", "otto.jpg"));
         Assert.Equal("otto.jpg", db.GetMemberData("Berg").Rows[0]["image_name"]);

@@ -22,6 +22,17 @@ static class TestDb
         return db;
     }
 
+    // Writes the file directly, for rows the storage would not write itself.
+    public static void Exec(string sFile, string sql)
+    {
+        using (SQLiteConnection con = new SQLiteConnection("Data Source=" + sFile + ";Version=3;"))
+        using (SQLiteCommand cmd = new SQLiteCommand(sql, con))
+        {
+            con.Open();
+            cmd.ExecuteNonQuery();
+        }
+    }
+
     // Reads the file directly, for what the storage offers no read of its own. Times are stored
     // as "u" text of the clock time; DateTimeKind=Utc reads them back as written, not moved to
     // the local zone.
