@@ -30,6 +30,10 @@ namespace Raumplaner2
             public string City { get; set; }
             public string Street { get; set; }
             public string email { get; set; }
+            // Fields, not properties, so the generated grid shows no column for them. They carry
+            // the stored image name and colour through the clear-and-resave in OK_Click.
+            public string Bild;
+            public object Color;
         }
 
         SqliteEx m_sqliteEx;
@@ -99,6 +103,8 @@ namespace Raumplaner2
                         me.City = Convert.ToString(dt.Rows[i].ItemArray[6]);
                         me.Street = Convert.ToString(dt.Rows[i].ItemArray[7]);
                         me.email = Convert.ToString(dt.Rows[i].ItemArray[8]);
+                        me.Color = dt.Rows[i].ItemArray[9];
+                        me.Bild = Convert.ToString(dt.Rows[i].ItemArray[11]);
 
                         people.Add(me);
                     }
@@ -109,8 +115,8 @@ namespace Raumplaner2
         }
 
         /// <summary>
-        /// Stored data for the whole group is cleared first. The loop then only replaces null
-        /// fields of the in-memory rows with "".
+        /// Stored data for the whole group is cleared first. The loop then writes every grid row
+        /// back, with null fields replaced by "".
         /// </summary>
         void OK_Click(object sender, RoutedEventArgs e)
         {
@@ -130,6 +136,10 @@ namespace Raumplaner2
 
                 if (aMember.Tel1 == null)
                     aMember.Tel1 = "";
+
+                m_sqliteEx.SaveMember(aMember.Anrede, aMember.Vorname, aMember.Name, m_sToDo, aMember.Tel1, aMember.mobile, aMember.Street, aMember.City, aMember.PLZ, aMember.Bild, aMember.email);
+                if (aMember.Color != null && aMember.Color != DBNull.Value)
+                    m_sqliteEx.ModifyMemberColor(aMember.Name, aMember.Vorname, aMember.Anrede, Util.ConvertIntToColor(Convert.ToInt32(aMember.Color)));
             }
 
             Close();

@@ -13,8 +13,8 @@ namespace Raumplaner2
     public partial class AddMemberEx : Window
     {
         /// <summary>
-        /// Same row shape as in AddMember, plus Bild (the stored image file name) and Image (the
-        /// bytes shown in the grid).
+        /// Same row shape as in AddMember, plus Bild (the stored image file name), Image (the
+        /// bytes shown in the grid) and Color (the stored colour, kept through the resave).
         /// </summary>
         public class Member
         {
@@ -35,6 +35,7 @@ namespace Raumplaner2
             public string email { get; set; }
             public string Bild { get; set; }
             public byte[] Image { get; set; }
+            public object Color { get; set; }
         }
 
         /// <summary>
@@ -112,6 +113,7 @@ namespace Raumplaner2
                         me.City = Convert.ToString(dt.Rows[i].ItemArray[6]);
                         me.Street = Convert.ToString(dt.Rows[i].ItemArray[7]);
                         me.email = Convert.ToString(dt.Rows[i].ItemArray[8]);
+                        me.Color = dt.Rows[i].ItemArray[9];
 
                         // Column 10 holds image bytes. A DBNull value is not null, so the cast
                         // throws, is caught, and Image stays null.
@@ -271,8 +273,10 @@ namespace Raumplaner2
                     MessageBox.Show("Sorry, Sie müssen mindestens Anrede, Vorname und Name eingeben !\r\nSie können das noch korrigieren !", "", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
 
-                // Bild is passed so the stored image file name survives the clear-and-resave.
-                m_db_connectDB.SaveMember(aMember.Anrede, aMember.Vorname, aMember.Name, m_sToDo, aMember.Tel1, aMember.mobile, aMember.Street, aMember.City, aMember.PLZ, aMember.Bild);
+                // Bild, email and Color are passed so they survive the clear-and-resave.
+                m_db_connectDB.SaveMember(aMember.Anrede, aMember.Vorname, aMember.Name, m_sToDo, aMember.Tel1, aMember.mobile, aMember.Street, aMember.City, aMember.PLZ, aMember.Bild, aMember.email);
+                if (aMember.Color != null && aMember.Color != DBNull.Value)
+                    m_db_connectDB.ModifyMemberColor(aMember.Name, aMember.Vorname, aMember.Anrede, Util.ConvertIntToColor(Convert.ToInt32(aMember.Color)));
 
                 iCounter++;
             }
@@ -334,8 +338,7 @@ namespace Raumplaner2
                 SettingsToSave settings = SettingsLocal.Read();
 
                 string sFile = "";
-                // Copy errors are swallowed. If the failure happens before GetFileName, sFile
-                // stays "" and that empty name is what gets stored.
+                // On a copy error nothing is stored and no success is reported.
                 try
                 {
                     string sPath = Path.GetDirectoryName(settings.DB) + c_sImages;
@@ -351,7 +354,9 @@ namespace Raumplaner2
 
                 }
                 catch (Exception)
-                {}
+                {
+                    return;
+                }
 
                 // The selection is checked only after the copy, so the file is copied even when no
                 // valid row is selected.

@@ -40,6 +40,8 @@ namespace Raumplaner2 {
 			if (iZ >= iA)
 			{
 				sA = Convert.ToChar(iA + (int)('A')).ToString();
+				// The end letter may be stale if it was moved while the range was invalid.
+				sZ = Convert.ToChar(iZ + (int)('A')).ToString();
 				this.labelOutput.Content = sA + " - " + sZ;
 				m_MainWindow.myFrameRendererDay.Show(m_MainWindow.dateToShow.SelectedDate.Value, -1, -1, sA, sZ);
 			}
@@ -57,6 +59,8 @@ namespace Raumplaner2 {
 				if (iZ >= iA)
 				{
 					sZ = Convert.ToChar(iZ + (int)('A')).ToString();
+					// The start letter may be stale if it was moved while the range was invalid.
+					sA = Convert.ToChar(iA + (int)('A')).ToString();
 					this.labelOutput.Content = sA + " - " + sZ;
 					m_MainWindow.myFrameRendererDay.Show(m_MainWindow.dateToShow.SelectedDate.Value, -1, -1, sA, sZ);
 				}

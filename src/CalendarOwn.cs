@@ -570,9 +570,8 @@ namespace Raumplaner2
                                         }
 
                                         string sMonth = sDate.Substring(0, nIndexSep);
-                                        // Takes as many trailing characters as the month part is
-                                        // long, so "12,24" gives "24".
-                                        string sDay = sDate.Substring(sDate.Length - nIndexSep);
+                                        // The day is everything after the comma, so "1,15" gives "15".
+                                        string sDay = sDate.Substring(nIndexSep + 1);
 
                                         AddToArray(sEvent.Substring(0, iIndex),
                                             new DateTime(iYear, (ConvertStringToInt(sMonth)),
@@ -594,7 +593,8 @@ namespace Raumplaner2
                                         //Monat finden
                                         string sMonth = sEvent.Substring(iIndex + 1, iSepIndex - iIndex - 1);
 
-                                        string sDay = sEvent.Substring(iSepIndex + 1, nIndexEnd - iSepIndex - 1);
+                                        // The form is "Name:M,D,YYYY;", so the day ends at the last comma.
+                                        string sDay = sEvent.Substring(iSepIndex + 1, iFirstSepIndex - iSepIndex - 1);
 
                                         dtTemp = new DateTime(ConvertStringToInt(sYear), ConvertStringToInt(sMonth),
                                             ConvertStringToInt(sDay), 0, 0, 0);
@@ -623,10 +623,10 @@ namespace Raumplaner2
                 //Wenn irgendwelche Fehlermeldungten erührt
             catch (Exception e)
             {
-                // Exceptions only end the reading. Entries added before the failing line stay in
-                // the list, and the method still returns true. It returns false only when the file
-                // does not exist.
+                // Exceptions end the reading. Entries added before the failing line stay in the
+                // list, and the method returns false, as when the file does not exist.
                 Console.WriteLine("The process failed: {0}", e.ToString());
+                return false;
             }
 
             //Alles klappt

@@ -188,7 +188,8 @@ public abstract class DB_Connect
         string Street,
         string City,
         string PLZ,
-        string sImagename);
+        string sImagename,
+        string email = "");
 
     public abstract void ClearAllRoomData();
     public abstract bool RoomAdd(

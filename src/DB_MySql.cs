@@ -467,11 +467,11 @@ namespace Raumplaner2
         /// <summary>
         ///  Fügt Daten beim initialen Anlegen der Datenbank ein
         /// </summary>
-        public override void SaveMember(string anrede, string vorname, string name, string groupname, string tel1, string mobile, string Street, string City, string PLZ, string sImagename)
+        public override void SaveMember(string anrede, string vorname, string name, string groupname, string tel1, string mobile, string Street, string City, string PLZ, string sImagename, string email = "")
         {
             try
             {
-                string sDo = "INSERT INTO membernames (anrede,vorname,name,groupname,tel1,mobile,street,city,zip,image_name) values(@anrede,@vorname,@name,@groupname,@tel1,@mobile,@street,@city,@zip,@image_name);";
+                string sDo = "INSERT INTO membernames (anrede,vorname,name,groupname,tel1,mobile,street,city,zip,image_name,email) values(@anrede,@vorname,@name,@groupname,@tel1,@mobile,@street,@city,@zip,@image_name,@email);";
                 this.DoMySqlCommand(sDo,
                     Param("@anrede", anrede),
                     Param("@vorname", vorname),
@@ -482,7 +482,8 @@ namespace Raumplaner2
                     Param("@street", Street),
                     Param("@city", City),
                     Param("@zip", PLZ),
-                    Param("@image_name", sImagename));
+                    Param("@image_name", sImagename),
+                    Param("@email", email));
             }
             catch (Exception e)
             {

@@ -134,8 +134,8 @@ namespace Raumplaner2
                         {
 
                         }
+                        bLoginCorrect = true;
                     }
-                    bLoginCorrect = true;
 
                     m_db_connectDB.Fill(db, m_sPassword);
 
@@ -211,9 +211,9 @@ namespace Raumplaner2
 
                 ShowImg();
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-
+                MessageBox.Show("Achtung: Fehler beim Start: " + ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Stop);
             }
         }
         private void ShowLicense()
@@ -273,7 +273,8 @@ namespace Raumplaner2
         {
             DatePicker datePicker = (DatePicker)sender;
 
-            myFrameRendererDay.Show(datePicker.SelectedDate.Value, -1, -1, "A", "Z");
+            if (datePicker.SelectedDate != null)
+                myFrameRendererDay.Show(datePicker.SelectedDate.Value, -1, -1, "A", "Z");
         }
 
         private void MenuItem_Click_Report(object sender, RoutedEventArgs e)
@@ -788,13 +789,19 @@ namespace Raumplaner2
 
                 Package package = Package.Open(fileName, FileMode.Create);
                 XpsDocument doc = new XpsDocument(package);
-                XpsDocumentWriter writer = XpsDocument.CreateXpsDocumentWriter(doc);
-                writer.Write(myFrameRendererDay);
-                doc.Close();
-                package.Close();
+                try
+                {
+                    XpsDocumentWriter writer = XpsDocument.CreateXpsDocumentWriter(doc);
+                    writer.Write(myFrameRendererDay);
+                }
+                finally
+                {
+                    doc.Close();
+                    package.Close();
 
-                //restore previously saved layout
-                myFrameRendererDay.LayoutTransform = originalTransform;
+                    //restore previously saved layout
+                    myFrameRendererDay.LayoutTransform = originalTransform;
+                }
             }
 
         }

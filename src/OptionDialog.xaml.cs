@@ -207,7 +207,11 @@ namespace Raumplaner2 {
                     SettingsLocal.Save(settings); // damit bekommt Mainwindow das richtige mit ....
                     Application.Current.Shutdown();
                     System.Windows.Forms.Application.Restart();
+                    // No dialog result, else MainWindow starts a second instance for the same change.
+                    return;
                 }
+                // Answered no: the buttons below then keep the stored database type.
+                radioButton_DB_MySql.IsChecked = m_bMySql;
             }
             // SQLite is checked first. If neither button is checked, MySql_activ keeps the stored
             // value.
@@ -300,7 +304,8 @@ namespace Raumplaner2 {
         /// <param name="e"></param>
         private void dataGrid2_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             try {
-                m_BehandlerSelected = (Behandler)dataGrid2.CurrentItem;
+                // The grid holds DataGridRow objects, each carrying its Behandler as Item.
+                m_BehandlerSelected = (Behandler)((DataGridRow)dataGrid2.CurrentItem).Item;
                 colorPicker.SelectedColor = m_BehandlerSelected.Color;
             } catch (Exception) {
                 ;

@@ -71,8 +71,8 @@ namespace Raumplaner2
                 XmlSerializer s = new XmlSerializer(t);
                 TextReader w = new StreamReader(file);
                 // A DTD in the file makes the read fail and return defaults. No external resources
-                // are resolved.
-                using (XmlReader reader = XmlReader.Create(w, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                // are resolved. Disposing the reader also closes the file, even when the read fails.
+                using (XmlReader reader = XmlReader.Create(w, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null, CloseInput = true }))
                 {
                     obj = s.Deserialize(reader);
                 }

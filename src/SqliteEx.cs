@@ -1256,12 +1256,13 @@ namespace Raumplaner2
             string Street,
             string City,
             string PLZ,
-            string sImagename)
+            string sImagename,
+            string email = "")
         {
             try
             {
-                string s = "INSERT INTO membernames (anrede,vorname,name,groupname,tel1,mobile,street,city,zip,image_name) values("
-                           + "@anrede,@vorname,@name,@groupname,@tel1,@mobile,@street,@city,@zip,@image_name);";
+                string s = "INSERT INTO membernames (anrede,vorname,name,groupname,tel1,mobile,street,city,zip,image_name,email) values("
+                           + "@anrede,@vorname,@name,@groupname,@tel1,@mobile,@street,@city,@zip,@image_name,@email);";
 
                 DoSqliteCommand(
                     m_DBFile,
@@ -1275,7 +1276,8 @@ namespace Raumplaner2
                     Param("@street", Street),
                     Param("@city", City),
                     Param("@zip", PLZ),
-                    Param("@image_name", sImagename));
+                    Param("@image_name", sImagename),
+                    Param("@email", email));
             }
             catch (Exception e)
             {

@@ -506,13 +506,13 @@ namespace Raumplaner2
 
         // just saves information
         public override void SaveMember(string anrede, string vorname, string name, string groupname, string tel1, string mobile, string Street,
-            string City, string PLZ, string sImagename)
+            string City, string PLZ, string sImagename, string email = "")
         {
             try
             {
-                string sAdd = "INSERT INTO membernames (anrede,vorname,name,groupname,tel1,mobile,street,city,zip,image_name) values("
-                + "@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9);";
-                DoSqliteCommand(m_DBFile, sAdd, anrede, vorname, name, groupname, tel1, mobile, Street, City, PLZ, sImagename);
+                string sAdd = "INSERT INTO membernames (anrede,vorname,name,groupname,tel1,mobile,street,city,zip,image_name,email) values("
+                + "@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10);";
+                DoSqliteCommand(m_DBFile, sAdd, anrede, vorname, name, groupname, tel1, mobile, Street, City, PLZ, sImagename, email);
 
             }
             catch (Exception e)

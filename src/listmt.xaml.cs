@@ -155,6 +155,8 @@ namespace Raumplaner2
                     int width = (int)((doubleValue / MaximumValue) * b.Width);
 
                     var r1 = new System.Drawing.Rectangle(0, 0, width, b.Height);
+                    // Red, as CustomGridColumn's default FillColor; this cell's FillColor holds no colour.
+                    g.FillRectangle(System.Drawing.Brushes.Red, r1);
                 }
                 return b;
             }

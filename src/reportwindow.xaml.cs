@@ -23,7 +23,8 @@ namespace Raumplaner2
         private DB_Connect.BehandlerKunde    m_BehandlerKunde;
 
         private System.DateTime m_dtStart;
-        private System.DateTime m_dtEnd;
+        // Unbounded until a date is picked, as after SetStartEnd falls back.
+        private System.DateTime m_dtEnd = DateTime.MaxValue;
 
         public ReportWindow()
         {
@@ -54,7 +55,7 @@ namespace Raumplaner2
             var paragraph = new Paragraph();
 
             // Stays MinValue until a date is picked, and again after SetStartEnd falls back, so no
-            // date line is written then.
+            // date line is written then; the end is MaxValue in both cases.
             if (m_dtStart != DateTime.MinValue)
             {
                 // Only the date parts are compared because start is always 00:00:00 and end
@@ -88,7 +89,7 @@ namespace Raumplaner2
 
             if (sSplitted.Count() > 1)
             {
-                sFirstName  = sSplitted[2].Trim();
+                sFirstName  = sSplitted.Count() > 2 ? sSplitted[2].Trim() : string.Empty;
                 sMiddleName = sSplitted[1].Trim();
                 sLastName   = sSplitted[0].Trim();
             }
