@@ -75,8 +75,8 @@ namespace Raumplaner2
         }
 
         /// <summary>
-        /// Rebuilds the list from the database, one query per member name. Columns 0 to 8 are read
-        /// by position, in the order of the assignments below.
+        /// Rebuilds the list from the database, one query per member name. Columns 0 to 9 and 11 are
+        /// read by position, in the order of the assignments below.
         /// </summary>
         void ShowBehandlerKunde(string sBehandlerKunde)
         {
