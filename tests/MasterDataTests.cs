@@ -10,7 +10,7 @@ public class MasterDataTests
     {
         string sFile;
         DB_Connect db = TestDb.NewDb(out sFile);
-        db.SaveMember("Herr", "Otto", "Berg", "0", "0301", "0170", "Weg 1", "Berlin", "10115", "");
+        db.SaveMember("Herr", "Otto", "Berg", "0", "0301", "0170", "Weg 1", "Berlin", "10115", "", "otto@example.org");
         db.SaveMember("Frau", "Eva", "Weiss", "0", "", "", "", "", "", "");
         db.SaveMember("Frau", "Anna", "Lang", "1", "", "", "", "", "", "");
         db.SaveMember("Herr", "Paul", "Lang", "2", "", "", "", "", "", "");
@@ -20,7 +20,7 @@ public class MasterDataTests
         Assert.Equal(new ArrayList { "Lang, Anna, Frau" }, db.GetMembersInGroup("1", true, true));
 
         DataRow row = db.GetMemberData("Berg").Rows[0];
-        Assert.Equal(new object[] { "Herr", "Otto", "Berg", "0301", "0170", "10115", "Berlin", "Weg 1" }, row.ItemArray[0..8]);
+        Assert.Equal(new object[] { "Herr", "Otto", "Berg", "0301", "0170", "10115", "Berlin", "Weg 1", "otto@example.org" }, row.ItemArray[0..9]);
         Assert.Equal("Anna", ((DataRow)Assert.Single(db.GetMemberData("Frau", "Anna", "Lang").Rows))["vorname"]);
 
         Assert.True(db.ModifyMemberImageName("Herr", "Otto", "Berg", "otto.jpg"));
