@@ -83,6 +83,7 @@ namespace Raumplaner2
             people.Clear();
 
             m_alMember = m_sqliteEx.GetMembersInGroup( sBehandlerKunde, false, true);
+            ArrayList alFullNames = m_sqliteEx.GetMembersInGroup(sBehandlerKunde, true, true);
             foreach (string sMemberName in m_alMember)
             {
                 DataTable dt = m_sqliteEx.GetMemberData(sMemberName);
@@ -97,6 +98,9 @@ namespace Raumplaner2
                         me.Anrede = Convert.ToString(dt.Rows[i].ItemArray[0]);
                         me.Vorname = Convert.ToString(dt.Rows[i].ItemArray[1]);
                         me.Name = Convert.ToString(dt.Rows[i].ItemArray[2]);
+                        // GetMemberData matches the surname only: namesakes of other groups are left out.
+                        if (!alFullNames.Contains(me.Name + ", " + me.Vorname + ", " + me.Anrede))
+                            continue;
                         me.Tel1 = Convert.ToString(dt.Rows[i].ItemArray[3]);
                         me.mobile = Convert.ToString(dt.Rows[i].ItemArray[4]);
                         me.PLZ = Convert.ToString(dt.Rows[i].ItemArray[5]);

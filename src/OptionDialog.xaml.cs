@@ -106,6 +106,7 @@ namespace Raumplaner2 {
             dataGrid2.Items.Clear();
             // group membership: 0 = Behandler 1 = Kunden
             m_alMember = m_db_connectDB.GetMembersInGroup(sBehandlerKunde, false, true);
+            ArrayList alFullNames = m_db_connectDB.GetMembersInGroup(sBehandlerKunde, true, true);
 
             // One key can return several rows. Columns 0 to 2 are Anrede, Vorname and Name, and
             // column 9 is the colour as an int.
@@ -119,6 +120,9 @@ namespace Raumplaner2 {
                     behandler.Vorname = Convert.ToString(dtMembersData.Rows[i].ItemArray[1]);
                     // Nachname
                     behandler.Name = Convert.ToString(dtMembersData.Rows[i].ItemArray[2]);
+                    // GetMemberData matches the surname only: namesakes of other groups are left out.
+                    if (!alFullNames.Contains(behandler.Name + ", " + behandler.Vorname + ", " + behandler.Anrede))
+                        continue;
 
 
                     // Color
