@@ -155,8 +155,9 @@ namespace Raumplaner2
                     int width = (int)((doubleValue / MaximumValue) * b.Width);
 
                     var r1 = new System.Drawing.Rectangle(0, 0, width, b.Height);
-                    // Red, as CustomGridColumn's default FillColor; this cell's FillColor holds no colour.
-                    g.FillRectangle(System.Drawing.Brushes.Red, r1);
+                    // The column's FillColor (red by default); this cell's FillColor holds no colour.
+                    using (var brush = new System.Drawing.SolidBrush((OwningColumn as CustomGridColumn)?.FillColor ?? System.Drawing.Color.Red))
+                        g.FillRectangle(brush, r1);
                 }
                 return b;
             }
