@@ -419,7 +419,7 @@ namespace Raumplaner2 {
         /// </summary>
         private void btnConnect_Click(object sender, RoutedEventArgs e) {
             DB_MySql db_mysql = new DB_MySql();
-            db_mysql.Init(tbMySqlServer.Text.ToString(), tbMySqlDabase.Text.ToString(), tbMySqlUser.Text.ToString(), tbMySqlPassword.Password);
+            db_mysql.Init(tbMySqlServer.Text, tbMySqlDabase.Text, tbMySqlUser.Text, tbMySqlPassword.Password);
             if (db_mysql.IsConnected()) {
                 // The resource name is the default namespace plus folder plus file name, so moving
                 // or renaming the icon breaks the lookup. Frames[0] is the first image in the

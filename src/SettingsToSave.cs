@@ -20,7 +20,7 @@ namespace Raumplaner2
         /// </summary>
         public bool IsEmpty()
         {
-            if ((commonDataPath as string).Length == 0)
+            if (commonDataPath.Length == 0)
             {
                 return true;
             }
