@@ -169,9 +169,7 @@ namespace Raumplaner2
 
             // ShowDialog returns a nullable bool. Both null and false mean the dialog was not
             // confirmed.
-            bool? blnPrint = printDlg.ShowDialog();
-
-            if (blnPrint == true)
+            if (printDlg.ShowDialog() == true)
             {
                 // PrintVisual prints the grid as currently rendered, on one page. The string is
                 // the job description shown in the print queue.

@@ -148,8 +148,7 @@ namespace Raumplaner2
 
                                     if (sFolder.Length > 0)
                                     { 
-                                        byte[] bImage = SqliteEx.GetImage(sFolder + c_sImages + "\\" + sFile);
-                                        me.Image = bImage;
+                                        me.Image = SqliteEx.GetImage(sFolder + c_sImages + "\\" + sFile);
                                     }
                                    
                                 }
@@ -313,9 +312,7 @@ namespace Raumplaner2
             printDlg.PageRangeSelection = PageRangeSelection.AllPages;
             printDlg.UserPageRangeEnabled = true;
 
-            bool? blnPrint = printDlg.ShowDialog();
-
-            if (blnPrint == true)
+            if (printDlg.ShowDialog() == true)
             {
                 printDlg.PrintVisual(dataGrid, "TorbeTro Software");
             }
@@ -350,9 +347,8 @@ namespace Raumplaner2
                         Directory.CreateDirectory(sPath);
 
                      sFile = Path.GetFileName(openFileDialog.FileName);
-                    string sTarget = sPath + "\\" + sFile;
 
-                    File.Copy(openFileDialog.FileName, sTarget, true);
+                    File.Copy(openFileDialog.FileName, sPath + "\\" + sFile, true);
 
 
 

@@ -158,8 +158,7 @@ namespace Raumplaner2 {
         private void OK_Click(object sender, RoutedEventArgs e) {
             // Starts from the stored settings, so values this dialog does not show keep their
             // saved state.
-            SettingsToSave settings = new SettingsToSave();
-            settings = SettingsLocal.Read();
+            SettingsToSave settings = SettingsLocal.Read();
 
             settings.duration = (int)(timepickerDuration.Value.Value - DateTime.MinValue).TotalMinutes;
             settings.UserInfoWidth = (int)dudUserInfoWidth.Value;
@@ -323,7 +322,6 @@ namespace Raumplaner2 {
         /// <param name="e"></param>
         private void colorPicker_SelectedColorChanged(object sender, RoutedPropertyChangedEventArgs<Color> e) {
             try {
-                object currentItem = dataGrid2.CurrentItem;
                 // Stays null until a row has been selected, so colour changes made before that are
                 // not written to the database.
                 if (m_BehandlerSelected != null) {

@@ -22,9 +22,7 @@ namespace Raumplaner2
         {
             // This is the current user's roaming application-data folder. The settings file is
             // this path plus SettingsLocal.xml.
-            string s = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + sFileSettingsLocalDir;
-
-            return s;
+            return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + sFileSettingsLocalDir;
         }
 
         public static void Save(SettingsToSave settings)
@@ -34,9 +32,7 @@ namespace Raumplaner2
             // Creates the folder on the first save and does nothing if it already exists.
             Directory.CreateDirectory(sFileSettingsLocalPath);
 
-            string s = sFileSettingsLocalPath + sFileSettingsLocal;
-
-            Save(settings, s);
+            Save(settings, sFileSettingsLocalPath + sFileSettingsLocal);
         }
 
         static void Save(object obj, string file)
@@ -58,8 +54,7 @@ namespace Raumplaner2
 
         public static SettingsToSave Read()
         {
-            string s = MakeApplicationDataPath() + sFileSettingsLocal;
-            return (SettingsToSave)Read(typeof(SettingsToSave), s);
+            return (SettingsToSave)Read(typeof(SettingsToSave), MakeApplicationDataPath() + sFileSettingsLocal);
         }
 
         static object Read(Type t, string file)

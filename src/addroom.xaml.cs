@@ -91,9 +91,7 @@ public partial class AddRoom : Window
         printDlg.PageRangeSelection = PageRangeSelection.AllPages;
         printDlg.UserPageRangeEnabled = true;
 
-        bool? blnPrint = printDlg.ShowDialog();
-
-        if (blnPrint == true)
+        if (printDlg.ShowDialog() == true)
         {
             printDlg.PrintVisual(datagridRoom, "TorbeTro Software");
         }
