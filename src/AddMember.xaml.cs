@@ -15,12 +15,12 @@ namespace Raumplaner2
         /// </summary>
         public class Member
         {
-            public enum RecordValues22
+            public enum HerrFrau
             {
                 Herr, Frau
             }
 
-            public RecordValues22 HrFr { get; set; }
+            public HerrFrau HrFr { get; set; }
             public string Anrede { get; set; }
             public string Vorname { get; set; }
             public string Name { get; set; }
