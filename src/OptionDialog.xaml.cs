@@ -103,7 +103,7 @@ namespace Raumplaner2 {
         /// <param name="sBehandlerKunde"></param>
         private void ShowBehandlerKunde(String sBehandlerKunde) {
             // The list is rebuilt from scratch on every call.
-            dataGrid2.Items.Clear();
+            dataGridMembers.Items.Clear();
             // group membership: 0 = Behandler 1 = Kunden
             m_alMember = m_db_connectDB.GetMembersInGroup(sBehandlerKunde, false, true);
             ArrayList alFullNames = m_db_connectDB.GetMembersInGroup(sBehandlerKunde, true, true);
@@ -141,7 +141,7 @@ namespace Raumplaner2 {
 
                     // If adding a row throws, that row is left out and the list goes on.
                     try {
-                        this.dataGrid2.Items.Add(zeile);
+                        this.dataGridMembers.Items.Add(zeile);
                     }
                     catch (Exception) {
                         ;
@@ -305,15 +305,15 @@ namespace Raumplaner2 {
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void dataGrid2_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        private void dataGridMembers_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             try {
                 // The grid holds DataGridRow objects, each carrying its Behandler as Item.
-                m_BehandlerSelected = (Behandler)((DataGridRow)dataGrid2.CurrentItem).Item;
+                m_BehandlerSelected = (Behandler)((DataGridRow)dataGridMembers.CurrentItem).Item;
                 colorPicker.SelectedColor = m_BehandlerSelected.Color;
             } catch (Exception) {
                 ;
             }
-        } // dataGrid2_SelectionChanged
+        } // dataGridMembers_SelectionChanged
 
         /// <summary>
         /// === wenn semi Color ausgewählt wird
