@@ -255,8 +255,8 @@ namespace Raumplaner2 {
                 sfd.InitialDirectory = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + SettingsLocal.sFileSettingsLocalDir;
                 if (sfd.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
                     // m_sDB is set before Fill runs. The password passed in is whatever is in
-                    // password_1, which can only be typed after the old password matched.
-                    m_db_connectDB.Fill(m_sDB = sfd.FileName, password_1.Password);
+                    // password_new, which can only be typed after the old password matched.
+                    m_db_connectDB.Fill(m_sDB = sfd.FileName, password_new.Password);
                     pathDB.Text = m_sDB;
                     MessageBox.Show("Datenbank neu angelegt: " + m_sDB, "",
                        MessageBoxButton.OK,                       
@@ -288,7 +288,7 @@ namespace Raumplaner2 {
                     // written to the settings only on OK.
                     m_sDB = ofd.FileName;
                     try {
-                        m_db_connectDB.Fill(m_sDB, password_1.Password);
+                        m_db_connectDB.Fill(m_sDB, password_new.Password);
                     } catch (System.Data.SQLite.SQLiteException) {
                         ;
                     }
@@ -366,50 +366,50 @@ namespace Raumplaner2 {
             // Checked on every key release. Setting or removing a password is only enabled while
             // the typed old password matches the stored one.
             if (password_old.Password == m_db_connectDB.GetPassword()) {
-                password_1.IsEnabled = true;
+                password_new.IsEnabled = true;
                 btnNoPassword.IsEnabled = true;
             } 
             else {
 
-                password_1.IsEnabled = false;
+                password_new.IsEnabled = false;
                 btnNoPassword.IsEnabled = false;
             }
 
         } //password_old_KeyUp
-        private void password_1_KeyUp(object sender, KeyEventArgs e) {
+        private void password_new_KeyUp(object sender, KeyEventArgs e) {
             // Clearing the first box also clears and locks the repeat box and the set button.
-            if (password_1.Password == string.Empty) {
-                password_2.IsEnabled = false;
-                password_2.Password = string.Empty;
+            if (password_new.Password == string.Empty) {
+                password_repeat.IsEnabled = false;
+                password_repeat.Password = string.Empty;
                 btnPasswordSet.IsEnabled = false;
             } else {
-                password_2.IsEnabled = true;
+                password_repeat.IsEnabled = true;
             }
-        } // password_1_KeyUp
+        } // password_new_KeyUp
 
-        private void password_2_KeyUp(object sender, KeyEventArgs e) {
+        private void password_repeat_KeyUp(object sender, KeyEventArgs e) {
             // The set button needs both entries to be equal and not empty.
-            if ((password_2.Password == password_1.Password) && (password_1.Password != string.Empty)) {
+            if ((password_repeat.Password == password_new.Password) && (password_new.Password != string.Empty)) {
                 btnPasswordSet.IsEnabled = true;
             } else {
                 btnPasswordSet.IsEnabled = false;
             }
-        } // password_2_KeyUp
+        } // password_repeat_KeyUp
 
         private void btnPasswordSet_Click(object sender, RoutedEventArgs e) {
-            m_db_connectDB.SetPassword(password_1.Password);
+            m_db_connectDB.SetPassword(password_new.Password);
             MessageBox.Show("Passwort gesetzt", "", MessageBoxButton.OK, MessageBoxImage.Information);
             // Afterwards every box is cleared and the new boxes are locked. The next change has to
             // start again by typing the current password.
-            password_1.IsEnabled = password_2.IsEnabled = btnPasswordSet.IsEnabled = false;
-            password_1.Password = password_2.Password = password_old.Password = string.Empty;
+            password_new.IsEnabled = password_repeat.IsEnabled = btnPasswordSet.IsEnabled = false;
+            password_new.Password = password_repeat.Password = password_old.Password = string.Empty;
         } // btnPasswordSet_Click
 
         private void btnNoPassword_Click(object sender, RoutedEventArgs e) {
             m_db_connectDB.SetPassword(string.Empty);
             MessageBox.Show("das Passwort wurde entfernt; diese Datenbank kann jetzt ohne Passwort benutzt werden", "", MessageBoxButton.OK, MessageBoxImage.Information);
-            password_1.IsEnabled = password_2.IsEnabled = btnPasswordSet.IsEnabled = false;
-            password_1.Password = password_2.Password = password_old.Password = string.Empty;
+            password_new.IsEnabled = password_repeat.IsEnabled = btnPasswordSet.IsEnabled = false;
+            password_new.Password = password_repeat.Password = password_old.Password = string.Empty;
         } // btnNoPassword_Click
 
         /// <summary>
