@@ -64,14 +64,14 @@ namespace Raumplaner2
             try
             {
                 XmlSerializer s = new XmlSerializer(t);
-                TextReader w = new StreamReader(file);
+                TextReader r = new StreamReader(file);
                 // A DTD in the file makes the read fail and return defaults. No external resources
                 // are resolved. Disposing the reader also closes the file, even when the read fails.
-                using (XmlReader reader = XmlReader.Create(w, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null, CloseInput = true }))
+                using (XmlReader reader = XmlReader.Create(r, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null, CloseInput = true }))
                 {
                     obj = s.Deserialize(reader);
                 }
-                w.Close();
+                r.Close();
             }
             catch (Exception e)
             {
