@@ -144,7 +144,7 @@ namespace Raumplaner2
                                 dt_out = DateTime.MinValue;
                             else
                                 dt_out = Convert.ToDateTime(sTmp);
-                            comment = Convert.ToString(reader.GetString(2));
+                            comment = reader.GetString(2);
                             id = reader.GetInt32(3);
 
                             ProjectData project = new ProjectData();
@@ -999,9 +999,9 @@ namespace Raumplaner2
                             string sWork1;
                             try
                             {
-                                sK_anrede = sAnrede = Convert.ToString(reader.GetString(0));
-                                sK_vorname = sVorname = Convert.ToString(reader.GetString(1));
-                                sK_name = sName = Convert.ToString(reader.GetString(2));
+                                sK_anrede = sAnrede = reader.GetString(0);
+                                sK_vorname = sVorname = reader.GetString(1);
+                                sK_name = sName = reader.GetString(2);
 
                                 inTime = Convert.ToDateTime(reader.GetString(3));
                                 outTime = Convert.ToDateTime(reader.GetString(4));
@@ -1132,9 +1132,9 @@ namespace Raumplaner2
                             string my_sAnrede = string.Empty;
                             try
                             {
-                                my_sAnrede = Convert.ToString(reader.GetString(0));     // anrede
-                                my_sVorname = Convert.ToString(reader.GetString(1));    // vorname
-                                my_sName = Convert.ToString(reader.GetString(2));       // name
+                                my_sAnrede = reader.GetString(0);                       // anrede
+                                my_sVorname = reader.GetString(1);                      // vorname
+                                my_sName = reader.GetString(2);                         // name
 
                                 inTime = Convert.ToDateTime(reader.GetString(3));       // intime
                                 inTime = this.ConvertToUniversalTime(inTime);

@@ -525,7 +525,7 @@ namespace Raumplaner2
                                 dtOut = dtOut.ToUniversalTime();
                             }
 
-                            string s2 = Convert.ToString(reader.GetString(2));
+                            string s2 = reader.GetString(2);
                             int nID = reader.GetInt32(3);
 
                             ProjectData pd = new ProjectData();
@@ -681,9 +681,9 @@ namespace Raumplaner2
                             int nnid = -1;
                             try
                             {
-                                sAnrede = an = Convert.ToString(reader.GetString(0));
-                                sVorname = vn = Convert.ToString(reader.GetString(1));
-                                sName = sb = Convert.ToString(reader.GetString(2));
+                                sAnrede = an = reader.GetString(0);
+                                sVorname = vn = reader.GetString(1);
+                                sName = sb = reader.GetString(2);
 
                                 dtIn = Convert.ToDateTime(reader.GetString(3)).ToUniversalTime();
                                 dtOut = Convert.ToDateTime(reader.GetString(4)).ToUniversalTime();
@@ -888,9 +888,9 @@ namespace Raumplaner2
                                 // Despite the names, sDB receives column anrede and aDB receives
                                 // column name. Combined below, they form "name, vorname, anrede",
                                 // the same shape that sNameFrom is split by.
-                                sDB = Convert.ToString(reader.GetString(0));
-                                vDB = Convert.ToString(reader.GetString(1));
-                                aDB = Convert.ToString(reader.GetString(2));
+                                sDB = reader.GetString(0);
+                                vDB = reader.GetString(1);
+                                aDB = reader.GetString(2);
 
                                 dtIn = Convert.ToDateTime(reader.GetString(3));
                                 dtIn = dtIn.ToUniversalTime();

@@ -244,7 +244,7 @@ namespace Raumplaner2
                                 dtOut = dtOut.ToUniversalTime();
                             }
 
-                            oComment = Convert.ToString(rdr.GetString(2));
+                            oComment = rdr.GetString(2);
                             oDataId = rdr.GetInt32(3);
 
                             ProjectData pd = new ProjectData();
@@ -1022,9 +1022,9 @@ namespace Raumplaner2
                             int nId = -1;
                             try
                             {
-                                sMemberBehandler = sAnredeKunde = Convert.ToString(rdr.GetString(0));
-                                sVornameBehandler = sVornameKunde = Convert.ToString(rdr.GetString(1));
-                                sMemberKunde = Convert.ToString(rdr.GetString(2));
+                                sMemberBehandler = sAnredeKunde = rdr.GetString(0);
+                                sVornameBehandler = sVornameKunde = rdr.GetString(1);
+                                sMemberKunde = rdr.GetString(2);
                                 dtIn = Convert.ToDateTime(rdr.GetString(3)).ToUniversalTime();
                                 dtOut = Convert.ToDateTime(rdr.GetString(4)).ToUniversalTime();
                                 sCommentKunde = rdr.GetString(5);
@@ -1213,9 +1213,9 @@ namespace Raumplaner2
                             int nId = -1;
                             try
                             {
-                                sAnrede = Convert.ToString(rdr.GetString(0));
-                                sVorname = Convert.ToString(rdr.GetString(1));
-                                sMember = Convert.ToString(rdr.GetString(2));
+                                sAnrede = rdr.GetString(0);
+                                sVorname = rdr.GetString(1);
+                                sMember = rdr.GetString(2);
                                 dtIn = Convert.ToDateTime(rdr.GetString(3));
                                 dtIn = dtIn.ToUniversalTime();
                                 dtOut = Convert.ToDateTime(rdr.GetString(4));
