@@ -222,8 +222,7 @@ namespace Raumplaner2
         {
             string sDo;
             string sNewOut = string.Empty;
-            TimeSpan TS = outTime - inTime;
-            long diff = (long)TS.TotalSeconds;
+            long diff = (long)(outTime - inTime).TotalSeconds;
             if (outTime == DateTime.MinValue)
             {
                 diff = 0;   // Kennzeichen für offen
@@ -767,9 +766,7 @@ namespace Raumplaner2
 
                 DateTime dtInTimeOrg = this.GetInTimeAndNotOut(sMemberToFind);
 
-                TimeSpan TS;
-                TS = dtOutToSet - dtInTimeOrg;
-                long diffNew = (long)TS.TotalSeconds;
+                long diffNew = (long)(dtOutToSet - dtInTimeOrg).TotalSeconds;
 
                 sDo = "UPDATE planer SET diff = @diff WHERE name = @member AND outTimeEx = ''";
                 this.DoMySqlCommand(sDo, Param("@diff", diffNew), Param("@member", sMemberToFind));

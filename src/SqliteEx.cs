@@ -150,8 +150,7 @@ namespace Raumplaner2
                     cnn.Open();
 
                     SQLiteCommand cmd = cnn.CreateCommand();
-                    string stm = "SELECT name, password FROM membernames";
-                    cmd.CommandText = stm;
+                    cmd.CommandText = "SELECT name, password FROM membernames";
 
                     SQLiteDataReader rdr = cmd.ExecuteReader();
 
@@ -256,9 +255,7 @@ namespace Raumplaner2
         {
             string s1 = string.Empty;
             // diff is stored in whole seconds, truncated: in 09:00, out 10:30 gives 5400.
-            TimeSpan diff = outTime - inTime;
-
-            long sec = (long)diff.TotalSeconds;
+            long sec = (long)(outTime - inTime).TotalSeconds;
 
             // DateTime.MinValue marks a booking with no end yet. Its diff would be a huge negative
             // number, so it is forced to 0. outTimeEx is then stored as the empty string that
@@ -351,8 +348,7 @@ namespace Raumplaner2
                 // Example: in 08:00, out 12:15 gives 15300 seconds, written as quoted text that
                 // the INTEGER column stores as a number. If no open booking exists, inTime is
                 // MinValue and sec is huge, but the updates then match no row.
-                TimeSpan diff = dtOutToSet - inTime;
-                long sec = (long)diff.TotalSeconds;
+                long sec = (long)(dtOutToSet - inTime).TotalSeconds;
 
                 // Ende Out Markierung auf Differenz
                 s = "UPDATE planer SET diff = '" + sec + "' WHERE name = @name AND outTimeEx = ''";
@@ -1566,10 +1562,8 @@ namespace Raumplaner2
                         // In SELECT *, columns 5 and 6 are inTimeEx and outTimeEx, following the
                         // column order Fill creates (id, anrede, vorname, name, fromgroup,
                         // inTimeEx, outTimeEx, ...). Reordering the table changes these indexes.
-                        DateTime dt = Convert.ToDateTime(reader.GetString(5)).ToUniversalTime();
-                        dtFoundStart = dt;
-                        DateTime dtEnd = Convert.ToDateTime(reader.GetString(6)).ToUniversalTime();
-                        dtFoundEnd = dtEnd;
+                        dtFoundStart = Convert.ToDateTime(reader.GetString(5)).ToUniversalTime();
+                        dtFoundEnd = Convert.ToDateTime(reader.GetString(6)).ToUniversalTime();
                         return true;
                     }
 

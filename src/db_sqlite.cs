@@ -171,8 +171,7 @@ namespace Raumplaner2
 
                     SQLiteCommand cmd = con.CreateCommand();
                     
-                    string stm = "SELECT name, password FROM membernames";
-                    cmd.CommandText = stm;
+                    cmd.CommandText = "SELECT name, password FROM membernames";
                     
                     SQLiteDataReader rdr = cmd.ExecuteReader();
                     
@@ -370,7 +369,6 @@ namespace Raumplaner2
         // Get informations about the member
         public override DataTable GetMemberData(string sMember)
         {
-            ArrayList arRetVal = new ArrayList();
             DataTable rtDataTable = null;
             try
             {
@@ -388,7 +386,6 @@ namespace Raumplaner2
 
         public override DataTable GetMemberData(string sAnrede,string sVorname,string sMember)
         {
-            ArrayList arRetVal = new ArrayList();
             DataTable rtDataTable = null;
             try
             {
@@ -752,8 +749,7 @@ namespace Raumplaner2
                     using SQLiteDataReader rdr = cmd.ExecuteReader(CommandBehavior.SingleResult);
                     while (rdr.Read())
                     {
-                        dtRetValue = Convert.ToDateTime(rdr.GetString(0)).ToUniversalTime();
-                        return dtRetValue;
+                        return Convert.ToDateTime(rdr.GetString(0)).ToUniversalTime();
 
                     }
                     conn.Close();
@@ -780,8 +776,7 @@ namespace Raumplaner2
                 // This has to run before outTimeEx is set, because it reads the still-open row.
                 // diff is in whole seconds: in 08:00 and out 12:30 gives 16200.
                 DateTime dtInTime = GetInTimeAndNotOut(sMemberToFind);
-                TimeSpan difTime = dtOutToSet - dtInTime;
-                long diff = (long)difTime.TotalSeconds;
+                long diff = (long)(dtOutToSet - dtInTime).TotalSeconds;
 
                 cmdText = "UPDATE planer SET diff = @p0 WHERE name = @p1 AND outTimeEx = ''";
                 DoSqliteCommand(m_DBFile, cmdText, diff, sMemberToFind);
@@ -891,8 +886,7 @@ namespace Raumplaner2
 
 
 
-            TimeSpan dif = outTime - inTime;
-            long _diff = (long)dif.TotalSeconds;
+            long _diff = (long)(outTime - inTime).TotalSeconds;
 
             // An open booking (outTime == MinValue) is stored with outTimeEx '' and diff 0.
             // Otherwise diff is the length in seconds, e.g. 09:00 to 10:15 gives 4500.
