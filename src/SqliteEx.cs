@@ -70,9 +70,9 @@ namespace Raumplaner2
         /// An empty password leaves Password out of the connection string. sPassword must not be
         /// null. Every later call builds its connection from this string.
         /// </summary>
-        private void SetDbName(string s, string sPassword)
+        private void SetDbName(string sDBFile, string sPassword)
         {
-            this.m_DBFile = s;
+            this.m_DBFile = sDBFile;
             this.m_sPassword = sPassword;
 
             if (sPassword.Length == 0)
@@ -156,8 +156,8 @@ namespace Raumplaner2
 
                     while (rdr.Read())
                     {
-                        string s = rdr.GetString(0);
-                        Console.WriteLine("member: " + s);
+                        string sName = rdr.GetString(0);
+                        Console.WriteLine("member: " + sName);
                     }
 
                     cnn.Close();
@@ -253,7 +253,7 @@ namespace Raumplaner2
             string sToDo,
             bool bTestForDataAndDelete = true)
         {
-            string s1 = string.Empty;
+            string sOutTime = string.Empty;
             // diff is stored in whole seconds, truncated: in 09:00, out 10:30 gives 5400.
             long sec = (long)(outTime - inTime).TotalSeconds;
 
@@ -266,7 +266,7 @@ namespace Raumplaner2
             }
             else
             {
-                s1 = outTime.ToString("u");
+                sOutTime = outTime.ToString("u");
             }
 
             // Times go into the SQL as literal text in the "u" pattern yyyy-MM-dd HH:mm:ssZ.
@@ -274,7 +274,7 @@ namespace Raumplaner2
             // Every field is zero-padded and ordered from year down to second, so text comparison
             // in SQL follows time order. The BETWEEN filters and the overlap test depend on that.
             string s = "insert into planer (anrede,vorname,name,fromgroup,inTimeEx,outTimeEx,ManualDatasetEntry,diff,comment,location,work1,work2,color,behandler,raum,todo) values ("
-                       + "@anrede,@vorname,@name,@fromgroup,'" + inTime.ToString("u") + "','" + s1 + "'," + ManualDatasetEntry + ","
+                       + "@anrede,@vorname,@name,@fromgroup,'" + inTime.ToString("u") + "','" + sOutTime + "'," + ManualDatasetEntry + ","
                        + sec + ",@comment,@location,@work1,@work2," + colorDS + ",@behandler,@raum,@todo);";
 
             this.DoSqliteCommand(
@@ -387,17 +387,17 @@ namespace Raumplaner2
         /// </summary>
         public void ModifyOutdate(int nID, string sMember, DateTime dtNewInTime, DateTime dtNewOutTime, ToDisplay toDisplay)
         {
-            string[] sN = sMember.Split(new[] { ',' });
-            string sA = string.Empty;
-            string sV = string.Empty;
-            string sN1 = string.Empty;
+            string[] sFullName = sMember.Split(new[] { ',' });
+            string sAnrede = string.Empty;
+            string sVorname = string.Empty;
+            string sName = string.Empty;
             string s = string.Empty;
 
-            if (sN.Count() > 2)
+            if (sFullName.Count() > 2)
             {
-                sA = sN[2].Trim();
-                sV = sN[1].Trim();
-                sN1 = sN[0].Trim();
+                sAnrede = sFullName[2].Trim();
+                sVorname = sFullName[1].Trim();
+                sName = sFullName[0].Trim();
             }
 
             if (toDisplay == ToDisplay.Mode_1)
@@ -421,9 +421,9 @@ namespace Raumplaner2
                     this.m_DBFile,
                     s,
                     Param("@member", sMember),
-                    Param("@name", sN1),
-                    Param("@vorname", sV),
-                    Param("@anrede", sA));
+                    Param("@name", sName),
+                    Param("@vorname", sVorname),
+                    Param("@anrede", sAnrede));
             }
             catch (Exception e)
             {
@@ -508,24 +508,24 @@ namespace Raumplaner2
                             // shift and gives back the clock value that Add wrote.
                             dtIn = dtIn.ToUniversalTime();
 
-                            string s = reader.GetString(1);
+                            string sOutTime = reader.GetString(1);
 
                             DateTime dtOut;
-                            if (s == string.Empty)
+                            if (sOutTime == string.Empty)
                             {
                                 dtOut = DateTime.MinValue;
                             }
                             else
                             {
-                                dtOut = Convert.ToDateTime(s);
+                                dtOut = Convert.ToDateTime(sOutTime);
                                 dtOut = dtOut.ToUniversalTime();
                             }
 
-                            string s2 = reader.GetString(2);
+                            string sComment = reader.GetString(2);
                             int nID = reader.GetInt32(3);
 
                             ProjectData pd = new ProjectData();
-                            pd.Set(dtIn, dtOut, s2, nID);
+                            pd.Set(dtIn, dtOut, sComment, nID);
                             al.Add(pd);
                         }
                     }
@@ -646,7 +646,7 @@ namespace Raumplaner2
             bool bAddVorname,
             BehandlerKunde behandlerKunde)
         {
-            List<HolidaysAndEventsEx> gr = new List<HolidaysAndEventsEx>();
+            List<HolidaysAndEventsEx> holidaysAndEvents = new List<HolidaysAndEventsEx>();
 
             try
             {
@@ -672,22 +672,22 @@ namespace Raumplaner2
                     {
                         while (reader.Read())
                         {
-                            string sAnrede, sVorname, sName, an, vn, sb, s4, sWork, behandler, raum, todo;
+                            string sAnrede, sVorname, sName, an, vn, sDisplay, sComment, sWork, behandler, raum, todo;
                             DateTime dtIn, dtOut;
-                            int nnid = -1;
+                            int nId = -1;
                             try
                             {
                                 sAnrede = an = reader.GetString(0);
                                 sVorname = vn = reader.GetString(1);
-                                sName = sb = reader.GetString(2);
+                                sName = sDisplay = reader.GetString(2);
 
                                 dtIn = Convert.ToDateTime(reader.GetString(3)).ToUniversalTime();
                                 dtOut = Convert.ToDateTime(reader.GetString(4)).ToUniversalTime();
 
-                                s4 = reader.GetString(5);
+                                sComment = reader.GetString(5);
 
                                 sWork = reader.GetString(6);
-                                nnid = reader.GetInt32(7);
+                                nId = reader.GetInt32(7);
                                 behandler = reader.GetString(8);
                                 raum = reader.GetString(9);
                                 todo = reader.GetString(10);
@@ -707,20 +707,20 @@ namespace Raumplaner2
                             // two parts are looked at.
                             if (sWork.Length != 0)
                             {
-                                string[] A = sWhat.Split(new[] { ',' });
-                                sWhat = A[0];
+                                string[] sFullWork = sWhat.Split(new[] { ',' });
+                                sWhat = sFullWork[0];
 
-                                if (A.Count() > 1)
+                                if (sFullWork.Count() > 1)
                                 {
-                                    if (A[1] == "M")
+                                    if (sFullWork[1] == "M")
                                     {
                                         what = HolidaysAndEventsEx.eWhat.morning;
                                     }
-                                    else if (A[1] == "A")
+                                    else if (sFullWork[1] == "A")
                                     {
                                         what = HolidaysAndEventsEx.eWhat.afternoon;
                                     }
-                                    else if (A[1] == "E")
+                                    else if (sFullWork[1] == "E")
                                     {
                                         what = HolidaysAndEventsEx.eWhat.minute;
                                     }
@@ -732,23 +732,23 @@ namespace Raumplaner2
                             // below.
                             if (bAddVorname)
                             {
-                                sb = sb + ", " + vn + ", " + an;
+                                sDisplay = sDisplay + ", " + vn + ", " + an;
                             }
 
-                            string sA = string.Empty;
+                            string sNameBehandler = string.Empty;
 
                             // Farbe suchen obs den member gibt
                             try
                             {
                                 // behandler is expected as "name, vorname, anrede". The parts keep
                                 // their leading spaces, which GetColorFromMember trims.
-                                string[] nA = behandler.Split(new[] { ',' });
+                                string[] sFullName = behandler.Split(new[] { ',' });
 
-                                if (nA.Count() > 2)
+                                if (sFullName.Count() > 2)
                                 {
-                                    an = nA[2];
-                                    vn = nA[1];
-                                    sA = nA[0];
+                                    an = sFullName[2];
+                                    vn = sFullName[1];
+                                    sNameBehandler = sFullName[0];
                                 }
                             }
                             catch (Exception)
@@ -759,23 +759,23 @@ namespace Raumplaner2
                             Color colorEv = System.Windows.Media.Colors.AliceBlue;
                             if (behandlerKunde == BehandlerKunde.Behandler)
                             {
-                                colorEv = this.GetColorFromMember(an, vn, sA);
+                                colorEv = this.GetColorFromMember(an, vn, sNameBehandler);
                             }
                             else if (behandlerKunde == BehandlerKunde.Kunde)
                             {
                                 colorEv = this.GetColorFromMember(sAnrede, sVorname, sName);
                             }
 
-                            gr.Add(
+                            holidaysAndEvents.Add(
                                 new HolidaysAndEventsEx(
-                                    sb,
+                                    sDisplay,
                                     dtIn,
                                     dtOut,
                                     sWhat,
                                     what,
                                     colorEv,
-                                    s4,
-                                    nnid,
+                                    sComment,
+                                    nId,
                                     behandler,
                                     raum,
                                     todo));
@@ -790,15 +790,15 @@ namespace Raumplaner2
                 throw e;
             }
 
-            return gr;
+            return holidaysAndEvents;
         }
 
         private static int SortListDT(HolidaysAndEventsEx w1, HolidaysAndEventsEx w2)
         {
-            char w1C = w1.Member()[0];
-            char w2C = w2.Member()[0];
+            char c1 = w1.Member()[0];
+            char c2 = w2.Member()[0];
 
-            if (w1C < w2C)
+            if (c1 < c2)
             {
                 return 0;
             }
@@ -822,19 +822,19 @@ namespace Raumplaner2
                 return null;
             }
 
-            string sA = "";
-            string sV = "";
-            string sN = "";
+            string sAnrede = "";
+            string sVorname = "";
+            string sName = "";
             // Mode_3 expects exactly three comma parts, "name, vorname, anrede"; with any other
             // count the three values stay empty. Mode_1 and Mode_2 compare the whole untrimmed
             // string against raum or behandler.
-            string[] nA = sNameFrom.Split(new[] { ',' });
+            string[] sFullName = sNameFrom.Split(new[] { ',' });
 
-            if (nA != null && nA.Count() == 3)
+            if (sFullName != null && sFullName.Count() == 3)
             {
-                sN = nA[0].Trim();
-                sV = nA[1].Trim();
-                sA = nA[2].Trim();
+                sName = sFullName[0].Trim();
+                sVorname = sFullName[1].Trim();
+                sAnrede = sFullName[2].Trim();
             }
 
             try
@@ -863,9 +863,9 @@ namespace Raumplaner2
                     SQLiteCommand cmd = new SQLiteCommand(s);
                     cmd.Connection = cnn;
                     cmd.Parameters.Add(Param("@member", sNameFrom));
-                    cmd.Parameters.Add(Param("@name", sN));
-                    cmd.Parameters.Add(Param("@vorname", sV));
-                    cmd.Parameters.Add(Param("@anrede", sA));
+                    cmd.Parameters.Add(Param("@name", sName));
+                    cmd.Parameters.Add(Param("@vorname", sVorname));
+                    cmd.Parameters.Add(Param("@anrede", sAnrede));
 
                     cnn.Open();
                     cmd.ExecuteNonQuery();
@@ -874,19 +874,18 @@ namespace Raumplaner2
                     {
                         while (reader.Read())
                         {
-                            string sDB, vDB, aDB;
+                            string sAnredeDB, sVornameDB, sNameDB;
                             DateTime dtIn, dtOut;
                             dtOut = DateTime.MinValue;
-                            int nnid = -1;
+                            int nId = -1;
 
                             try
                             {
-                                // Despite the names, sDB receives column anrede and aDB receives
-                                // column name. Combined below, they form "name, vorname, anrede",
-                                // the same shape that sNameFrom is split by.
-                                sDB = reader.GetString(0);
-                                vDB = reader.GetString(1);
-                                aDB = reader.GetString(2);
+                                // Combined below, they form "name, vorname, anrede", the same
+                                // shape that sNameFrom is split by.
+                                sAnredeDB = reader.GetString(0);
+                                sVornameDB = reader.GetString(1);
+                                sNameDB = reader.GetString(2);
 
                                 dtIn = Convert.ToDateTime(reader.GetString(3));
                                 dtIn = dtIn.ToUniversalTime();
@@ -903,11 +902,11 @@ namespace Raumplaner2
                                 continue;
                             }
 
-                            string sSicht = reader.GetString(5);
+                            string sComment = reader.GetString(5);
                             string sWork = reader.GetString(6);
-                            nnid = reader.GetInt32(7);
-                            string sb = reader.GetString(8);
-                            string sr = reader.GetString(9);
+                            nId = reader.GetInt32(7);
+                            string sBehandler = reader.GetString(8);
+                            string sRaum = reader.GetString(9);
                             string todo = reader.GetString(10);
 
                             // KALENDAR
@@ -916,20 +915,20 @@ namespace Raumplaner2
 
                             if (sWork.Length != 0)
                             {
-                                string[] A = sWhat.Split(new[] { ',' });
-                                sWhat = A[0];
+                                string[] sFullWork = sWhat.Split(new[] { ',' });
+                                sWhat = sFullWork[0];
 
-                                if (A.Count() > 1)
+                                if (sFullWork.Count() > 1)
                                 {
-                                    if (A[1] == "M")
+                                    if (sFullWork[1] == "M")
                                     {
                                         what = HolidaysAndEventsEx.eWhat.morning;
                                     }
-                                    else if (A[1] == "A")
+                                    else if (sFullWork[1] == "A")
                                     {
                                         what = HolidaysAndEventsEx.eWhat.afternoon;
                                     }
-                                    else if (A[1] == "E")
+                                    else if (sFullWork[1] == "E")
                                     {
                                         what = HolidaysAndEventsEx.eWhat.minute;
                                     }
@@ -937,22 +936,22 @@ namespace Raumplaner2
                             }
 
                             // member,Vorname, Anrede
-                            aDB = aDB + ", " + vDB + ", " + sDB;
+                            sNameDB = sNameDB + ", " + sVornameDB + ", " + sAnredeDB;
 
                             // Only the first matching row is returned, and the using blocks close
                             // the reader and the connection on the way out. The colour is always
                             // orange, via GetColorFromEvent.
                             return new HolidaysAndEventsEx(
-                                aDB,
+                                sNameDB,
                                 dtIn,
                                 dtOut,
                                 sWhat,
                                 what,
                                 this.GetColorFromEvent(sWhat),
-                                sSicht,
-                                nnid,
-                                sb,
-                                sr,
+                                sComment,
+                                nId,
+                                sBehandler,
+                                sRaum,
                                 todo);
                         }
                     }
@@ -1125,19 +1124,19 @@ namespace Raumplaner2
                         {
                         while (reader.Read())
                         {
-                            string sN = reader.GetString(0);
-                            string sV = reader.GetString(1);
-                            string sA = reader.GetString(2);
+                            string sName = reader.GetString(0);
+                            string sVorname = reader.GetString(1);
+                            string sAnrede = reader.GetString(2);
 
-                            string ss = sN;
+                            string sEntry = sName;
                             if (bAddNameAndVorname)
                             {
-                                ss = sN + ", " + sV + ", " + sA;
+                                sEntry = sName + ", " + sVorname + ", " + sAnrede;
                             }
 
-                            if (!al.Contains(ss) && ss.Length > 0)
+                            if (!al.Contains(sEntry) && sEntry.Length > 0)
                             {
-                                al.Add(ss);
+                                al.Add(sEntry);
                             }
                         }
                     }
@@ -1185,16 +1184,16 @@ namespace Raumplaner2
 
                             md.Behandler = reader.GetString(3);
 
-                            string ss = md.Name;
+                            string sEntry = md.Name;
                             if (bAddNameAndVorname)
                             {
-                                ss = md.Name + ", " + md.Vorname + ", " + md.Anrede;
+                                sEntry = md.Name + ", " + md.Vorname + ", " + md.Anrede;
                             }
 
-                            // Duplicate removal depends on MemberData's Equals. ss only serves the
+                            // Duplicate removal depends on MemberData's Equals. sEntry only serves the
                             // emptiness test: with bAddNameAndVorname an empty name still gives ",
                             // , " (length 4), so the row is kept.
-                            if (!al.Contains(md) && ss.Length > 0)
+                            if (!al.Contains(md) && sEntry.Length > 0)
                             {
                                 al.Add(md);
                             }
