@@ -80,9 +80,9 @@ namespace Raumplaner2
         }
 
 
-        void SetDbName(string s,string sPassword)
+        void SetDbName(string sDBFile,string sPassword)
         {
-            m_DBFile = s;
+            m_DBFile = sDBFile;
             m_sPassword = sPassword;
             // An empty password leaves the Password key out of the connection string.
             if(sPassword.Length == 0)
@@ -195,8 +195,8 @@ namespace Raumplaner2
         {
             DateTime dtIn = default(DateTime);
             DateTime dtOut = default(DateTime);
-            int oDataId = 0;
-            string oComment = null;
+            int nId = 0;
+            string sComment = null;
             ArrayList arRetVal = new ArrayList();
             try
             {
@@ -243,11 +243,11 @@ namespace Raumplaner2
                                 dtOut = dtOut.ToUniversalTime();
                             }
 
-                            oComment = rdr.GetString(2);
-                            oDataId = rdr.GetInt32(3);
+                            sComment = rdr.GetString(2);
+                            nId = rdr.GetInt32(3);
 
                             ProjectData pd = new ProjectData();
-                            pd.Set(dtIn, dtOut, oComment, oDataId);
+                            pd.Set(dtIn, dtOut, sComment, nId);
                             arRetVal.Add(pd);
 
                         }
@@ -323,16 +323,16 @@ namespace Raumplaner2
 
             DataTable rt = new DataTable();
          
-            using (SQLiteConnection m_dbConnection = new SQLiteConnection(m_sConnentionString))
+            using (SQLiteConnection conn = new SQLiteConnection(m_sConnentionString))
             {
 
-                m_dbConnection.Open();
-                using (SQLiteDataAdapter da = new SQLiteDataAdapter(new SQLiteCommand(sDo, m_dbConnection)))
+                conn.Open();
+                using (SQLiteDataAdapter da = new SQLiteDataAdapter(new SQLiteCommand(sDo, conn)))
                 {
                     da.Fill(rt);
 
                 }
-                m_dbConnection.Close();
+                conn.Close();
             }
 
             return rt;
@@ -348,18 +348,18 @@ namespace Raumplaner2
 
             DataTable rt = new DataTable();
 
-            using (SQLiteConnection m_dbConnection = new SQLiteConnection(m_sConnentionString))
+            using (SQLiteConnection conn = new SQLiteConnection(m_sConnentionString))
             {
 
-                m_dbConnection.Open();
-                SQLiteCommand cmd = new SQLiteCommand(sDo, m_dbConnection);
+                conn.Open();
+                SQLiteCommand cmd = new SQLiteCommand(sDo, conn);
                 AddParameters(cmd, aValues);
                 using (SQLiteDataAdapter da = new SQLiteDataAdapter(cmd))
                 {
                     da.Fill(rt);
 
                 }
-                m_dbConnection.Close();
+                conn.Close();
             }
 
             return rt;
@@ -573,16 +573,16 @@ namespace Raumplaner2
 
             DataTable rt = new DataTable();
 
-            using (SQLiteConnection m_dbConnection = new SQLiteConnection(m_sConnentionString))
+            using (SQLiteConnection conn = new SQLiteConnection(m_sConnentionString))
             {
 
-                m_dbConnection.Open();
-                using (SQLiteDataAdapter da = new SQLiteDataAdapter(new SQLiteCommand(sDo, m_dbConnection)))
+                conn.Open();
+                using (SQLiteDataAdapter da = new SQLiteDataAdapter(new SQLiteCommand(sDo, conn)))
                 {
                     da.Fill(rt);
 
                 }
-                m_dbConnection.Close();
+                conn.Close();
             }
 
             return rt;
@@ -868,8 +868,8 @@ namespace Raumplaner2
 
             try
             {
-                string cmd = "UPDATE membernames SET  image_name = @p0 WHERE name = @p1 AND vorname = @p2 AND anrede = @p3";
-                DoSqliteCommand(m_DBFile, cmd, sImage, name, vorname, anrede);
+                string sCmd = "UPDATE membernames SET  image_name = @p0 WHERE name = @p1 AND vorname = @p2 AND anrede = @p3";
+                DoSqliteCommand(m_DBFile, sCmd, sImage, name, vorname, anrede);
             }
             catch (SQLiteException e)
             {
@@ -886,13 +886,13 @@ namespace Raumplaner2
 
 
 
-            long _diff = (long)(outTime - inTime).TotalSeconds;
+            long diff = (long)(outTime - inTime).TotalSeconds;
 
             // An open booking (outTime == MinValue) is stored with outTimeEx '' and diff 0.
             // Otherwise diff is the length in seconds, e.g. 09:00 to 10:15 gives 4500.
             if (outTime == DateTime.MinValue)
             {
-                _diff = 0;
+                diff = 0;
             }
             else
             {
@@ -906,7 +906,7 @@ namespace Raumplaner2
             // comparisons in the queries order them like the times themselves. id is left out; as
             // INTEGER PRIMARY KEY, SQLite assigns it.
             DoSqliteCommand(m_DBFile, sbadd, anrede, vorname, name, fromgroup,
-                inTime.ToString("u"), sTimeOut, ManualDatasetEntry, _diff, comment, location, work1, work2, colorDS, sBehandler, sRoom, sToDo);
+                inTime.ToString("u"), sTimeOut, ManualDatasetEntry, diff, comment, location, work1, work2, colorDS, sBehandler, sRoom, sToDo);
         }
 
 
@@ -1009,14 +1009,14 @@ namespace Raumplaner2
                             string sWork2Kunde;
                             string sZimmer;
                             string sToDo;
-                            string sMemberBehandler;
+                            string sAnredeBehandler;
                             string sVornameBehandler;
                             DateTime dtIn, dtOut;
                             dtOut = default(DateTime);
                             int nId = -1;
                             try
                             {
-                                sMemberBehandler = sAnredeKunde = rdr.GetString(0);
+                                sAnredeBehandler = sAnredeKunde = rdr.GetString(0);
                                 sVornameBehandler = sVornameKunde = rdr.GetString(1);
                                 sMemberKunde = rdr.GetString(2);
                                 dtIn = Convert.ToDateTime(rdr.GetString(3)).ToUniversalTime();
@@ -1070,7 +1070,7 @@ namespace Raumplaner2
                                 sMember = sMemberKunde + ", " + sVornameKunde + ", " + sAnredeKunde;
                             }
 
-                            string sPersonalnr = string.Empty;
+                            string sNameBehandler = string.Empty;
                             try
                             {
                                 // behandler uses the same "name, vorname, anrede" form. Its parts
@@ -1081,9 +1081,9 @@ namespace Raumplaner2
                                 string[] sSplits = sBehandler.Split(',');
                                 if (sSplits.Count() > 2)
                                 {
-                                    sMemberBehandler = sSplits[2];
+                                    sAnredeBehandler = sSplits[2];
                                     sVornameBehandler = sSplits[1];
-                                    sPersonalnr = sSplits[0];
+                                    sNameBehandler = sSplits[0];
                                 }
                             }
                             catch(Exception)
@@ -1093,18 +1093,18 @@ namespace Raumplaner2
               
 
                             // AliceBlue stays when behandlerKunde is neither Behandler nor Kunde.
-                            Color col1 = Colors.AliceBlue;
+                            Color colorBk = Colors.AliceBlue;
                             if (behandlerKunde == DB_Connect.BehandlerKunde.Behandler)
                             {
-                                col1 = GetColorFromMember(sMemberBehandler, sVornameBehandler, sPersonalnr);
+                                colorBk = GetColorFromMember(sAnredeBehandler, sVornameBehandler, sNameBehandler);
 
                             }
                             else if (behandlerKunde == DB_Connect.BehandlerKunde.Kunde)
                             {
-                                col1 = GetColorFromMember(sAnredeKunde, sVornameKunde, sMemberKunde);
+                                colorBk = GetColorFromMember(sAnredeKunde, sVornameKunde, sMemberKunde);
                             }
 
-                            vRetList.Add(new HolidaysAndEventsEx(sMember, dtIn, dtOut, sWork1, eWhat1,col1, sCommentKunde, nId,sBehandler,sZimmer,sToDo));
+                            vRetList.Add(new HolidaysAndEventsEx(sMember, dtIn, dtOut, sWork1, eWhat1,colorBk, sCommentKunde, nId,sBehandler,sZimmer,sToDo));
                         }
                     }
                     conn.Close();
@@ -1145,9 +1145,9 @@ namespace Raumplaner2
                 return null;
             }
 
-            string sNameToMatch2 = "";
-            string sVornameToMatch2 = "";
-            string sAnredeToMatch2 = "";
+            string sNameToMatch = "";
+            string sVornameToMatch = "";
+            string sAnredeToMatch = "";
 
             string[] sSplits = sNameFrom.Split(',');
 
@@ -1155,9 +1155,9 @@ namespace Raumplaner2
             // exactly three parts. Otherwise all three stay empty.
             if ( sSplits != null  &&  sSplits.Count() == 3)
             {
-                sNameToMatch2 = sSplits[0].Trim();
-                sVornameToMatch2 = sSplits[1].Trim();
-                sAnredeToMatch2 = sSplits[2].Trim();
+                sNameToMatch = sSplits[0].Trim();
+                sVornameToMatch = sSplits[1].Trim();
+                sAnredeToMatch = sSplits[2].Trim();
             }
 
             try
@@ -1184,7 +1184,7 @@ namespace Raumplaner2
                     if (toDisplay == DB_Connect.ToDisplay.Mode_3)
                     {
                         cmdText = "SELECT anrede,vorname,name,inTimeEx,outTimeEx,comment,work2,id,behandler,raum,todo FROM planer WHERE name = @p0 AND vorname = @p1 AND anrede = @p2 AND inTimeEx <= '" + dt.ToString("u") + "' AND outTimeEx >= '" + dt.ToString("u") + "'";
-                        aValues = new object[] { sNameToMatch2, sVornameToMatch2, sAnredeToMatch2 };
+                        aValues = new object[] { sNameToMatch, sVornameToMatch, sAnredeToMatch };
                     }
 
 
