@@ -1018,15 +1018,15 @@ namespace Raumplaner2
                             HolidaysAndEventsEx.eWhat for_what = HolidaysAndEventsEx.eWhat.full;
                             if (sWork1.Length != 0)
                             {
-                                string[] sFullName = sWork2.Split(new Char[] { ',' });
-                                sWork2 = sFullName[0];
-                                if (sFullName.Count() > 1)
+                                string[] sFullWork = sWork2.Split(new Char[] { ',' });
+                                sWork2 = sFullWork[0];
+                                if (sFullWork.Count() > 1)
                                 {
-                                    if (sFullName[1] == "M")                        // Morgens
+                                    if (sFullWork[1] == "M")                        // Morgens
                                         for_what = HolidaysAndEventsEx.eWhat.morning;
-                                    else if (sFullName[1] == "A")                   // Nachmittags
+                                    else if (sFullWork[1] == "A")                   // Nachmittags
                                         for_what = HolidaysAndEventsEx.eWhat.afternoon;
-                                    else if (sFullName[1] == "E")
+                                    else if (sFullWork[1] == "E")
                                         for_what = HolidaysAndEventsEx.eWhat.minute;
                                 }
                             }
@@ -1206,7 +1206,7 @@ namespace Raumplaner2
         /// <returns>The Color</returns>
         public override Color GetColorFromMember(string anrede, string vorname, string name)
         {
-            Color m_color = new Color();
+            Color color = new Color();
             name = name.Trim();
             vorname = vorname.Trim();
             anrede = anrede.Trim();
@@ -1226,10 +1226,10 @@ namespace Raumplaner2
                         {
                             try
                             {
-                                m_color = System.Windows.Media.Colors.LightSeaGreen;  // Default-Farbe
+                                color = System.Windows.Media.Colors.LightSeaGreen;  // Default-Farbe
                                 if (reader.IsDBNull(0) == false)
                                 {
-                                    m_color = Util.ConvertIntToColor(reader.GetInt32(0));
+                                    color = Util.ConvertIntToColor(reader.GetInt32(0));
                                 }
                             }
                             catch (FormatException)
@@ -1244,7 +1244,7 @@ namespace Raumplaner2
             {
                 throw e;
             }
-            return m_color;
+            return color;
         }
 
         /* -------------------------------------------------------------------------------------- */
