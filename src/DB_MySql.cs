@@ -144,7 +144,7 @@ namespace Raumplaner2
                                 dt_out = DateTime.MinValue;
                             else
                                 dt_out = Convert.ToDateTime(sTmp);
-                            comment = Convert.ToString(reader.GetString(2));
+                            comment = reader.GetString(2);
                             id = reader.GetInt32(3);
 
                             ProjectData project = new ProjectData();
@@ -222,8 +222,7 @@ namespace Raumplaner2
         {
             string sDo;
             string sNewOut = string.Empty;
-            TimeSpan TS = outTime - inTime;
-            long diff = (long)TS.TotalSeconds;
+            long diff = (long)(outTime - inTime).TotalSeconds;
             if (outTime == DateTime.MinValue)
             {
                 diff = 0;   // Kennzeichen für offen
@@ -767,9 +766,7 @@ namespace Raumplaner2
 
                 DateTime dtInTimeOrg = this.GetInTimeAndNotOut(sMemberToFind);
 
-                TimeSpan TS;
-                TS = dtOutToSet - dtInTimeOrg;
-                long diffNew = (long)TS.TotalSeconds;
+                long diffNew = (long)(dtOutToSet - dtInTimeOrg).TotalSeconds;
 
                 sDo = "UPDATE planer SET diff = @diff WHERE name = @member AND outTimeEx = ''";
                 this.DoMySqlCommand(sDo, Param("@diff", diffNew), Param("@member", sMemberToFind));
@@ -999,9 +996,9 @@ namespace Raumplaner2
                             string sWork1;
                             try
                             {
-                                sK_anrede = sAnrede = Convert.ToString(reader.GetString(0));
-                                sK_vorname = sVorname = Convert.ToString(reader.GetString(1));
-                                sK_name = sName = Convert.ToString(reader.GetString(2));
+                                sK_anrede = sAnrede = reader.GetString(0);
+                                sK_vorname = sVorname = reader.GetString(1);
+                                sK_name = sName = reader.GetString(2);
 
                                 inTime = Convert.ToDateTime(reader.GetString(3));
                                 outTime = Convert.ToDateTime(reader.GetString(4));
@@ -1021,15 +1018,15 @@ namespace Raumplaner2
                             HolidaysAndEventsEx.eWhat for_what = HolidaysAndEventsEx.eWhat.full;
                             if (sWork1.Length != 0)
                             {
-                                string[] sFullName = sWork2.Split(new Char[] { ',' });
-                                sWork2 = sFullName[0];
-                                if (sFullName.Count() > 1)
+                                string[] sFullWork = sWork2.Split(new Char[] { ',' });
+                                sWork2 = sFullWork[0];
+                                if (sFullWork.Count() > 1)
                                 {
-                                    if (sFullName[1] == "M")                        // Morgens
+                                    if (sFullWork[1] == "M")                        // Morgens
                                         for_what = HolidaysAndEventsEx.eWhat.morning;
-                                    else if (sFullName[1] == "A")                   // Nachmittags
+                                    else if (sFullWork[1] == "A")                   // Nachmittags
                                         for_what = HolidaysAndEventsEx.eWhat.afternoon;
-                                    else if (sFullName[1] == "E")
+                                    else if (sFullWork[1] == "E")
                                         for_what = HolidaysAndEventsEx.eWhat.minute;
                                 }
                             }
@@ -1132,9 +1129,9 @@ namespace Raumplaner2
                             string my_sAnrede = string.Empty;
                             try
                             {
-                                my_sAnrede = Convert.ToString(reader.GetString(0));     // anrede
-                                my_sVorname = Convert.ToString(reader.GetString(1));    // vorname
-                                my_sName = Convert.ToString(reader.GetString(2));       // name
+                                my_sAnrede = reader.GetString(0);                       // anrede
+                                my_sVorname = reader.GetString(1);                      // vorname
+                                my_sName = reader.GetString(2);                         // name
 
                                 inTime = Convert.ToDateTime(reader.GetString(3));       // intime
                                 inTime = this.ConvertToUniversalTime(inTime);
@@ -1209,7 +1206,7 @@ namespace Raumplaner2
         /// <returns>The Color</returns>
         public override Color GetColorFromMember(string anrede, string vorname, string name)
         {
-            Color m_color = new Color();
+            Color color = new Color();
             name = name.Trim();
             vorname = vorname.Trim();
             anrede = anrede.Trim();
@@ -1229,10 +1226,10 @@ namespace Raumplaner2
                         {
                             try
                             {
-                                m_color = System.Windows.Media.Colors.LightSeaGreen;  // Default-Farbe
+                                color = System.Windows.Media.Colors.LightSeaGreen;  // Default-Farbe
                                 if (reader.IsDBNull(0) == false)
                                 {
-                                    m_color = Util.ConvertIntToColor(reader.GetInt32(0));
+                                    color = Util.ConvertIntToColor(reader.GetInt32(0));
                                 }
                             }
                             catch (FormatException)
@@ -1247,7 +1244,7 @@ namespace Raumplaner2
             {
                 throw e;
             }
-            return m_color;
+            return color;
         }
 
         /* -------------------------------------------------------------------------------------- */
