@@ -153,14 +153,14 @@ namespace Raumplaner2
                         int iWeek = m_calendar.WhichWeekIsIt(dtDay);
                         drawingContext.DrawEllipse(m_brLightGray, null, new Point(rcUser.Left + 12, g_rcUserInfo.Height + rcToDraw.Y - 10), 12, 12);
                         FormattedText eText = new FormattedText(iWeek.ToString(), System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight,
-                                                                                       new Typeface("Verdana"), 10, (Brush)Brushes.Blue);
+                                                                                       new Typeface("Verdana"), 10, Brushes.Blue);
                         drawingContext.DrawText(eText, new Point(rcUser.Left + rcUser.Width / 2 + 1, 0));
                     }
                 }
                 else if (!bQuater)
                 {
                     FormattedText eText = new FormattedText(dtDay.Day.ToString(), System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight,
-                                                 new Typeface("Verdana"), 10, (Brush)Brushes.Blue);
+                                                 new Typeface("Verdana"), 10, Brushes.Blue);
                     drawingContext.DrawText(eText, new Point(rcUser.Left + rcUser.Width / 2 + 1, g_rcUserInfo.Height +3 +rcToDraw.Y));
                 }
                 // iUserMonth starts at the selected month, so the first thick line falls on the
@@ -205,7 +205,7 @@ namespace Raumplaner2
                 {
                     rcUserInTable.Offset(rcToDraw.X, g_rcUserInfo.Height);
                     FormattedText eText = new FormattedText(sUserName, System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight,
-                                                             new Typeface("Verdana"), 10, (Brush)Brushes.Blue);
+                                                             new Typeface("Verdana"), 10, Brushes.Blue);
                     drawingContext.DrawText(eText, rcUserInTable.TopLeft);
                 }
             }
@@ -216,7 +216,7 @@ namespace Raumplaner2
 
             
             FormattedText eT16 = new FormattedText("Hello Jonas", System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight,
-                                                                                    new Typeface("Verdana"), 24, (Brush)Brushes.Blue);
+                                                                                    new Typeface("Verdana"), 24, Brushes.Blue);
             drawingContext.DrawText(eT16, new Point(_size.Width - 150, 3));
 
 

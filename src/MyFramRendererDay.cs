@@ -825,31 +825,31 @@ namespace Raumplaner2
             if (m_ToDisplay == DB_Connect.ToDisplay.Mode_1)
             {
                 DrawRooms(drawingContext,
-                          (Rect)rcLocal,
+                          rcLocal,
                           dtDateSelected);
 
                 DrawDataRooms(drawingContext,
-                              (Rect)rcLocal,
+                              rcLocal,
                               dtDateSelected);
             }
             else if (m_ToDisplay == DB_Connect.ToDisplay.Mode_2)
             {
                 DrawBehandler(drawingContext,
-                              (Rect)rcLocal,
+                              rcLocal,
                               dtDateSelected);
 
                 DrawDataBehandler(drawingContext,
-                                  (Rect)rcLocal,
+                                  rcLocal,
                                   dtDateSelected);
             }
             else if (m_ToDisplay == DB_Connect.ToDisplay.Mode_3)
             {
                 DrawNames(drawingContext,
-                          (Rect)rcLocal,
+                          rcLocal,
                           dtDateSelected);
 
                 DrawData(drawingContext,
-                         (Rect)rcLocal,
+                         rcLocal,
                          dtDateSelected);
             }
 
@@ -1276,7 +1276,7 @@ namespace Raumplaner2
             // time before m_iHourFrom.
             double w = (g_fWidthOneDay - g_iUserWidth) / ((double)(m_iHourTo - m_iHourFrom) * 60.0);
 
-            double a = ((double)pt.X - (double)g_iUserWidth) / w;
+            double a = (pt.X - (double)g_iUserWidth) / w;
 
             System.DateTime dtNew = dtFrom +
                 new System.TimeSpan((Int64)((a * 60 /*minutes*/ ) * (1000/*ms*/ * 1000/*us*/ * 10)/*10 Ticks to us*/));
@@ -1300,7 +1300,7 @@ namespace Raumplaner2
                 // above the first row negative. An index outside the list, including a negative
                 // one from the header area, throws and comes back as an empty string.
                 int iNr = (int)Math.Floor((
-						y - (double)g_rcUserInfo.Height) / (double)g_rcUserInfo.Height - 1) - minus;
+						y - g_rcUserInfo.Height) / g_rcUserInfo.Height - 1) - minus;
 
                 if (m_ToDisplay == DB_Connect.ToDisplay.Mode_1)
                 {
