@@ -337,8 +337,7 @@ namespace Raumplaner2
                 {
                     // Returns the Monday on or before dt with its time of day set to midnight. If
                     // dt is already a Monday, the same day is returned.
-                    dt = new DateTime(dt.Year,dt.Month,dt.Day,0,0,0,0);
-                    return dt;
+                    return new DateTime(dt.Year,dt.Month,dt.Day,0,0,0,0);
                 }
 
                 dt = dt - new TimeSpan(1,0,0,0,0);

@@ -75,8 +75,7 @@ namespace Raumplaner2
         }
         protected override void OnRender(DrawingContext drawingContext)
         {
-            DateTime dtNow = DateTime.Now;
-            DrawMonth(drawingContext,1, dtNow);
+            DrawMonth(drawingContext,1, DateTime.Now);
         }
         private void DrawMonth(DrawingContext drawingContext, int iMonthToDisplay, DateTime dtDateSelected)
         {

@@ -670,8 +670,7 @@ namespace Raumplaner2
         {
             Point pt = System.Windows.Input.Mouse.GetPosition(this);
             sName = GetNameFromYPoint((int)pt.Y, false);
-            System.DateTime dt = GetTimeOutOfPos(pt);
-            return dt;
+            return GetTimeOutOfPos(pt);
         }
 
         private HolidaysAndEventsEx DoPositionMouse(DB_Connect.ToDisplay toDisplay)
@@ -894,8 +893,7 @@ namespace Raumplaner2
                     FlowDirection.LeftToRight,
                     new Typeface("Verdana"),
                     10, System.Windows.Media.Brushes.Blue);
-                Point ptLoc = new Point(x - 5, 10);
-                    drawingContex.DrawText(formatedText, ptLoc);
+                    drawingContex.DrawText(formatedText, new Point(x - 5, 10));
 
                 MarkNowTime(drawingContex);
 
@@ -1261,10 +1259,8 @@ namespace Raumplaner2
             // The inverse of GetTimeOutOfPos, but it reads only hour and minute, so the date and
             // the seconds are ignored. Example with 120 px per hour from 8: 10:30 gives 130 +
             // 2.5*120 = 430. Times before m_iHourFrom land inside the name column.
-            double g_fTimePos = g_rcUserInfo.Width +
+            return g_rcUserInfo.Width +
                 (((dt.Hour - m_iHourFrom) + ((double)dt.Minute / 60.0)) * GetPanelOneHourWidth());
-
-            return g_fTimePos;
         }
 
         DateTime GetTimeOutOfPos(Point pt)
@@ -1278,10 +1274,8 @@ namespace Raumplaner2
 
             double a = (pt.X - (double)g_iUserWidth) / w;
 
-            System.DateTime dtNew = dtFrom +
+            return dtFrom +
                 new System.TimeSpan((Int64)((a * 60 /*minutes*/ ) * (1000/*ms*/ * 1000/*us*/ * 10)/*10 Ticks to us*/));
-
-            return dtNew;
         }
 
         public string GetNameFromYPoint(

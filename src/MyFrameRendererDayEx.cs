@@ -132,8 +132,7 @@ namespace Raumplaner2 {
             // 1440 minutes * 60 = 86400 seconds per day. Example: 12:00:00 gives 43200 / 86400 *
             // 800 = 400 for a width of 800.
             long lTotalLength = 1440 * 60; // in seconds
-            double dPos = (double)lTs / (double)lTotalLength * dWidth;
-            return dPos;
+            return (double)lTs / (double)lTotalLength * dWidth;
         }
 
     } // class MyFrameRendererDayEx

@@ -23,8 +23,7 @@ namespace Raumplaner2 {
                                         20,
                                         Brushes.Red);
 
-            Point point = new Point(5, 10);
-            dc.DrawText(formattedText, point);
+            dc.DrawText(formattedText, new Point(5, 10));
 
         }
 

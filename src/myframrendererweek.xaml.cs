@@ -152,9 +152,7 @@ namespace Raumplaner2
                 {
                     text = new FormattedText(sDate, CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface("Verdana"), 10, Brushes.Blue);
                 }
-                Point point = new Point(m_iLeftSide + dPanelGap, 0);
-
-                drawingContex.DrawText(text, point);
+                drawingContex.DrawText(text, new Point(m_iLeftSide + dPanelGap, 0));
 
                 if (dt == m_dtSelectedDay)
                    drawingContex.DrawRectangle(solidcolorbrushLightSliate, penColor1, rc);
@@ -180,8 +178,7 @@ namespace Raumplaner2
             for (DateTime dt1 = m_dtFrom; dt1 <= m_dtTo; dt1 = dt1 + new TimeSpan(1, 0, 0))
             {
                 FormattedText text = new FormattedText(dt1.ToShortTimeString(), CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface("Verdana"), 10, Brushes.Blue);
-                Point point = new Point(g_rcUserInfo.Width + 3, heightAccumulate);
-                drawingContex.DrawText(text, point);
+                drawingContex.DrawText(text, new Point(g_rcUserInfo.Width + 3, heightAccumulate));
 
                 drawingContex.DrawLine(penLine, new Point(130, heightAccumulate), new Point(_size.Width + m_iLeftSide, heightAccumulate));
                 heightAccumulate = heightAccumulate + (int)dHeightPanelOne;
