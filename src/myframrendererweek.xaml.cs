@@ -180,7 +180,7 @@ namespace Raumplaner2
                 FormattedText text = new FormattedText(dt1.ToShortTimeString(), CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface("Verdana"), 10, Brushes.Blue);
                 drawingContex.DrawText(text, new Point(g_rcUserInfo.Width + 3, heightAccumulate));
 
-                drawingContex.DrawLine(penLine, new Point(130, heightAccumulate), new Point(_size.Width + m_iLeftSide, heightAccumulate));
+                drawingContex.DrawLine(penLine, new Point(g_iUserWidth, heightAccumulate), new Point(_size.Width + m_iLeftSide, heightAccumulate));
                 heightAccumulate = heightAccumulate + (int)dHeightPanelOne;
             }
             DrawData(drawingContex, d1, d2);
