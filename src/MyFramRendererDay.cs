@@ -562,7 +562,7 @@ namespace Raumplaner2
                     sMember = m_HolidaysAndEventsEx.Member();
                 }
 
-                // Adding one row height cancels the extra minus-one from bMinus1 and yields the
+                // Adding one row height cancels the extra minus-one from bRowAbove and yields the
                 // row of the dropped bar. Example, H=17 and iRowKeep=4: dYOffset=69, 69+17=86,
                 // index (86-17)/17-1-1 = 2, which is the row whose bars are drawn at 4*17=68.
                 sTest = GetNameFromYPoint((int)dYOffset + g_iUserRowHeight, true);
@@ -700,10 +700,10 @@ namespace Raumplaner2
             if (sName.Length > 0)
             {
 
-                HolidaysAndEventsEx h = m_db_connectDB.HolidaysAndEventsGet(sName, dt, toDisplay);
-                if (h != null)
+                HolidaysAndEventsEx heFound = m_db_connectDB.HolidaysAndEventsGet(sName, dt, toDisplay);
+                if (heFound != null)
                 {
-	                he = h;
+	                he = heFound;
 
 	                try
 	                {
@@ -918,15 +918,15 @@ namespace Raumplaner2
 			{
 	            if (m_dtFrom.Year == System.DateTime.Now.Year)
 		        {
-			        double g_fTimePos = g_rcUserInfo.Width;
+			        double dTimePos = g_rcUserInfo.Width;
 			        // Example with hours from 8 and 120 px per hour: 10:15 gives 130 + 2.25*120 =
 			        // 400. The line is drawn only in the header, from y 10 to 35.
-			        g_fTimePos = g_rcUserInfo.Width + 
+			        dTimePos = g_rcUserInfo.Width + 
 				        (((System.DateTime.Now.TimeOfDay.Hours - m_iHourFrom) + ((double)System.DateTime.Now.Minute / 60.0)) * GetPanelOneHourWidth());
 
 			        drawingContext.DrawLine(m_penYellow,
-					        new Point(g_fTimePos, 10),
-					        new Point(g_fTimePos, 35));
+					        new Point(dTimePos, 10),
+					        new Point(dTimePos, 35));
 				}
 			}
         }
@@ -949,7 +949,7 @@ namespace Raumplaner2
                                         new Rect(rcToDraw.X, g_rcUserInfo.Height +
                                                           rcToDraw.Y, rcToDraw.Width, g_rcUserInfo.Height));
 
-			double lMargin = 15;
+			double dMargin = 15;
             int iCountNames = 0;
             if (toDisplay == DB_Connect.ToDisplay.Mode_1)
             {
@@ -965,10 +965,10 @@ namespace Raumplaner2
             }
 
             drawingContex.DrawRectangle(null, m_penLightGrey,
-                    new Rect(rcToDraw.X - lMargin,
-                             g_rcUserInfo.Height + rcToDraw.Y - lMargin,
-                             rcToDraw.Width + (2 * lMargin),
-                             ((iCountNames * g_rcUserInfo.Height) + g_rcUserInfo.Height) + (2 * lMargin)));
+                    new Rect(rcToDraw.X - dMargin,
+                             g_rcUserInfo.Height + rcToDraw.Y - dMargin,
+                             rcToDraw.Width + (2 * dMargin),
+                             ((iCountNames * g_rcUserInfo.Height) + g_rcUserInfo.Height) + (2 * dMargin)));
         }
 
         private void DrawRooms(
@@ -1137,16 +1137,16 @@ namespace Raumplaner2
                     // Bars start two row heights down, below the top band and the hour scale,
                     // matching the row positions recorded in DrawBehandler.
                     double dY = (iNr * g_rcUserInfo.Height) + (2 * g_rcUserInfo.Height);
-                    double dX1 = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.From()));
-                    double dX2 = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.To()));
+                    double dXFrom = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.From()));
+                    double dXTo = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.To()));
 
 
-                    // dX2 - dX1 - 2 leaves a 2 px gap between neighbouring bars. A booking shorter
+                    // dXTo - dXFrom - 2 leaves a 2 px gap between neighbouring bars. A booking shorter
                     // than 2 px of scale gets width 0, since Rect throws on a negative width.
                     Rect rcUserInfo = new Rect(
-                            dX1,
+                            dXFrom,
                             dY,
-                            Math.Max(dX2 - dX1 - 2, 0),
+                            Math.Max(dXTo - dXFrom - 2, 0),
                             g_rcUserInfo.Height - 1);
 
                     System.Windows.Media.Brush brush = null;
@@ -1183,16 +1183,16 @@ namespace Raumplaner2
                 if (iNr != -1)
                 {
                     double dY = (iNr * g_rcUserInfo.Height) + (2 * g_rcUserInfo.Height);
-                    double dX1 = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.From()));
-                    double dX2 = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.To()));
+                    double dXFrom = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.From()));
+                    double dXTo = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.To()));
 
 
                     // Same geometry as in DrawDataBehandler: 2 px gap and one pixel less than the
                     // row height.
                     Rect rcUserInfo = new Rect(
-                            dX1,
+                            dXFrom,
                             dY,
-                            Math.Max(dX2 - dX1 - 2, 0),
+                            Math.Max(dXTo - dXFrom - 2, 0),
                             g_rcUserInfo.Height - 1);
 
                     System.Windows.Media.Brush brush = null;
@@ -1229,16 +1229,16 @@ namespace Raumplaner2
                 if (iNr != -1)
                 {
                     double dY = (iNr * g_rcUserInfo.Height) + (2 * g_rcUserInfo.Height);
-                    double dX1 = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.From()));
-                    double dX2 = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.To()));
+                    double dXFrom = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.From()));
+                    double dXTo = GetPosOutOfTime(m_db_connectDB.ConvertToUniversalTime(he.To()));
 
 
                     // Same geometry as in DrawDataBehandler: 2 px gap and one pixel less than the
                     // row height.
                     Rect rcUserInfo = new Rect(
-                            dX1,
+                            dXFrom,
                             dY,
-                            Math.Max(dX2 - dX1 - 2, 0),
+                            Math.Max(dXTo - dXFrom - 2, 0),
                             g_rcUserInfo.Height - 1);
 
                     System.Windows.Media.Brush brush = null;
@@ -1266,31 +1266,31 @@ namespace Raumplaner2
         DateTime GetTimeOutOfPos(Point pt)
         {
             System.DateTime dtFrom = new DateTime(m_dtFrom.Year, m_dtFrom.Month, m_dtFrom.Day, m_iHourFrom, 0, 0);
-            // w is pixels per minute of the hour scale and a is minutes after m_iHourFrom.
-            // Example: width 1330, name column 130, hours 8 to 18 give w = 1200/600 = 2. x=430
-            // then gives a=150, which is 10:30 on the shown day. x left of the name column gives a
-            // time before m_iHourFrom.
-            double w = (g_fWidthOneDay - g_iUserWidth) / ((double)(m_iHourTo - m_iHourFrom) * 60.0);
+            // dPixelsPerMinute is pixels per minute of the hour scale and dMinutes is minutes after
+            // m_iHourFrom. Example: width 1330, name column 130, hours 8 to 18 give dPixelsPerMinute =
+            // 1200/600 = 2. x=430 then gives dMinutes=150, which is 10:30 on the shown day. x left of
+            // the name column gives a time before m_iHourFrom.
+            double dPixelsPerMinute = (g_fWidthOneDay - g_iUserWidth) / ((double)(m_iHourTo - m_iHourFrom) * 60.0);
 
-            double a = (pt.X - (double)g_iUserWidth) / w;
+            double dMinutes = (pt.X - (double)g_iUserWidth) / dPixelsPerMinute;
 
             return dtFrom +
-                new System.TimeSpan((Int64)((a * 60 /*minutes*/ ) * (1000/*ms*/ * 1000/*us*/ * 10)/*10 Ticks to us*/));
+                new System.TimeSpan((Int64)((dMinutes * 60 /*minutes*/ ) * (1000/*ms*/ * 1000/*us*/ * 10)/*10 Ticks to us*/));
         }
 
         public string GetNameFromYPoint(
             int Y,
-            bool bMinus1)
+            bool bRowAbove)
         {
             double y = (double)Y;
             try
             {
                 int minus = 0;
-                if (bMinus1) minus = 1;
+                if (bRowAbove) minus = 1;
                 // Maps a y position to an index into the row list of the current mode. With row
                 // height H the k-th shown row covers y from (k+2)*H to (k+3)*H, and the division
-                // gives k. bMinus1 then subtracts one more. Example, H=17 and Y=60: (60-17)/17 - 1
-                // = 1.53, so the index is 1, or 0 with bMinus1. Floor keeps the hour scale band
+                // gives k. bRowAbove then subtracts one more. Example, H=17 and Y=60: (60-17)/17 - 1
+                // = 1.53, so the index is 1, or 0 with bRowAbove. Floor keeps the hour scale band
                 // above the first row negative. An index outside the list, including a negative
                 // one from the header area, throws and comes back as an empty string.
                 int iNr = (int)Math.Floor((
