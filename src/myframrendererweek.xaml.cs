@@ -114,12 +114,12 @@ namespace Raumplaner2
             CalendarOwn cn = new CalendarOwn();
             if (m_dtFromDate == DateTime.MinValue) m_dtFromDate = DateTime.Now;
 
-            DateTime d1, d2;
+            DateTime dtWeekStart, dtWeekEnd;
 
             DateTime dt = cn.PrevMonday(m_dtFromDate);
 
-            d1 = dt;
-            d2 = d1 + new TimeSpan(6, 23, 59, 59);
+            dtWeekStart = dt;
+            dtWeekEnd = dtWeekStart + new TimeSpan(6, 23, 59, 59);
 
             double dPanelOneDayWidth = GetPanelOneDayWidth();
             SolidColorBrush solidcolorbrushWhiteSmoke = new SolidColorBrush(Colors.WhiteSmoke);
@@ -175,15 +175,15 @@ namespace Raumplaner2
             int iHoursToDisplay = m_dtTo.Hour - m_dtFrom.Hour + 1;
             double dHeightPanelOne = _size.Height / iHoursToDisplay;
 
-            for (DateTime dt1 = m_dtFrom; dt1 <= m_dtTo; dt1 = dt1 + new TimeSpan(1, 0, 0))
+            for (DateTime dtHour = m_dtFrom; dtHour <= m_dtTo; dtHour = dtHour + new TimeSpan(1, 0, 0))
             {
-                FormattedText text = new FormattedText(dt1.ToShortTimeString(), CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface("Verdana"), 10, Brushes.Blue);
+                FormattedText text = new FormattedText(dtHour.ToShortTimeString(), CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface("Verdana"), 10, Brushes.Blue);
                 drawingContex.DrawText(text, new Point(g_rcUserInfo.Width + 3, heightAccumulate));
 
                 drawingContex.DrawLine(penLine, new Point(g_iUserWidth, heightAccumulate), new Point(_size.Width + m_iLeftSide, heightAccumulate));
                 heightAccumulate = heightAccumulate + (int)dHeightPanelOne;
             }
-            DrawData(drawingContex, d1, d2);
+            DrawData(drawingContex, dtWeekStart, dtWeekEnd);
 
             // unten rechts Infos anzeigen
             FormattedText textTherapeut = new FormattedText(m_sTherapeut, CultureInfo.CurrentUICulture, FlowDirection.RightToLeft, new Typeface("Verdana"), 12, Brushes.DarkBlue);
@@ -237,16 +237,16 @@ namespace Raumplaner2
             TimeSpan ts = m_db_connectDB.ConvertToUniversalTime(he.From()) - dtFrom;
             double dWidth = GetPanelOneDayWidth();
             double dLeft = dWidth * ts.Days + 170;
-            double dTop = m_db_connectDB.ConvertToUniversalTime(he.From()).Hour + 
+            double dHourOffset = m_db_connectDB.ConvertToUniversalTime(he.From()).Hour + 
                 ((double)he.From().Minute) / 60 - m_iFromHour +
                 0;
-            double dTop1 = 20 + _size.Height * dTop / (iHoursToDisplay + 1);
-            TimeSpan ts1 = he.To() - he.From(); 
+            double dTop = 20 + _size.Height * dHourOffset / (iHoursToDisplay + 1);
+            TimeSpan tsDuration = he.To() - he.From(); 
 
-            double dHeightFactor = ts1.TotalMinutes / ((iHoursToDisplay + 1) * 60);
+            double dHeightFactor = tsDuration.TotalMinutes / ((iHoursToDisplay + 1) * 60);
             double dHeightRectangle = dHeightFactor * _size.Height -1;
             
-            Rect rc = new Rect(dLeft + 2, dTop1 + 1, dWidth - 4, Math.Max(dHeightRectangle - 3, 0));
+            Rect rc = new Rect(dLeft + 2, dTop + 1, dWidth - 4, Math.Max(dHeightRectangle - 3, 0));
             
             SolidColorBrush solidcolorbrush = new SolidColorBrush(he.color());
             solidcolorbrush.Opacity = (m_db_connectDB.ConvertToUniversalTime(he.To()) < System.DateTime.Now) ? dOpacityInPast : ((double)1.0f); 
