@@ -91,7 +91,7 @@ namespace Raumplaner2
             // midnight and DayOfWeek matches the column.
             DateTime dtThisMonth = new DateTime(dtDateSelected.Year, dtDateSelected.Month, 1, 0, 0, 0);
 
-            double iBlockWidth = (rcToDraw.Width - g_rcUserInfo.Width) / 7;
+            double dBlockWidth = (rcToDraw.Width - g_rcUserInfo.Width) / 7;
 
             // backgrounds for name entry
             int iToDraw = (m_alMember.Count + 1) * (int)g_rcUserInfo.Height;
@@ -121,14 +121,14 @@ namespace Raumplaner2
                                     new Size(GetDayWidth(dtDateSelected, iMonthToDisplay, rcToDraw), g_rcUserInfo.Height));
             
             for (int iDay=1;iDay<=iNoOfDays;iDay++)
-            {  DayOfWeek w = dtDay.DayOfWeek;
-                if (w == DayOfWeek.Saturday)
+            {  DayOfWeek dayOfWeek = dtDay.DayOfWeek;
+                if (dayOfWeek == DayOfWeek.Saturday)
                 {
                     // The width is shortened by 1 so the grid line stays visible. Math.Max keeps
                     // it from going negative, since Rect throws on negative sizes.
                     drawingContext.DrawRectangle(m_brLightGray, null, new Rect(rcUser.Left, 2*g_rcUserInfo.Height + rcToDraw.Y, Math.Max(rcUser.Width-1, 0), iUsersToDc));
                 }
-                else if (w == DayOfWeek.Sunday)
+                else if (dayOfWeek == DayOfWeek.Sunday)
                 {
                     drawingContext.DrawRectangle(m_brSunday, null, new Rect(rcUser.Left, 2 * g_rcUserInfo.Height + rcToDraw.Y, Math.Max(rcUser.Width - 1, 0), iUsersToDc));
                 }
@@ -185,11 +185,11 @@ namespace Raumplaner2
                 
             }
             
-            // Row lines start at y = 30 and step by one row height. iBlockWidth * 7 + 130 equals
+            // Row lines start at y = 30 and step by one row height. dBlockWidth * 7 + 130 equals
             // the full width, e.g. (870 / 7) * 7 + 130 = 1000.
             for (int i= (int)rcToDraw.Y +30;i< rcToDraw.Height +(int)( 2*g_rcUserInfo.Height);i+= g_iUserRowHeight)
                 drawingContext.DrawLine(m_penGrey, new Point(rcToDraw.X, i),
-                   new Point(rcToDraw.X + iBlockWidth * 7 + g_rcUserInfo.Width, i));
+                   new Point(rcToDraw.X + dBlockWidth * 7 + g_rcUserInfo.Width, i));
             // draw user names
             m_MemberEventAndWhat.Clear();
             // This starts one row down, less 1 px. The first offset inside the loop moves it to y
@@ -214,9 +214,9 @@ namespace Raumplaner2
 
 
             
-            FormattedText eT16 = new FormattedText("Hello Jonas", System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight,
+            FormattedText eText = new FormattedText("Hello Jonas", System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight,
                                                                                     new Typeface("Verdana"), 24, Brushes.Blue);
-            drawingContext.DrawText(eT16, new Point(_size.Width - 150, 3));
+            drawingContext.DrawText(eText, new Point(_size.Width - 150, 3));
 
 
            

@@ -123,16 +123,16 @@ namespace Raumplaner2 {
         /// <summary>
         /// === utititis
         /// </summary>
-        /// <param name="ts"></param>
+        /// <param name="dt"></param>
         /// <param name="dWidth"></param>
         /// <returns></returns>
-        public double DayGetXPosFromTime(System.DateTime ts, double dWidth) {
+        public double DayGetXPosFromTime(System.DateTime dt, double dWidth) {
             // Seconds since midnight. Milliseconds are ignored and the date part plays no role.
-            long lTs = ts.Hour * 3600 + ts.Minute * 60 + ts.Second;
+            long lSeconds = dt.Hour * 3600 + dt.Minute * 60 + dt.Second;
             // 1440 minutes * 60 = 86400 seconds per day. Example: 12:00:00 gives 43200 / 86400 *
             // 800 = 400 for a width of 800.
             long lTotalLength = 1440 * 60; // in seconds
-            return (double)lTs / (double)lTotalLength * dWidth;
+            return (double)lSeconds / (double)lTotalLength * dWidth;
         }
 
     } // class MyFrameRendererDayEx

@@ -32,9 +32,9 @@ namespace Raumplaner2 {
             Size sizeChild = new Size();
             // Every child is measured against the full available size. The result is the last
             // child's desired size, or 0x0 when there are no children.
-            foreach (UIElement sqChild in this.InternalChildren) {
-                sqChild.Measure(availableSize);
-                sizeChild = sqChild.DesiredSize;
+            foreach (UIElement child in this.InternalChildren) {
+                child.Measure(availableSize);
+                sizeChild = child.DesiredSize;
             }
 
             return sizeChild;
