@@ -159,16 +159,16 @@ namespace Raumplaner2
         public int WhichWeekIsIt(DateTime dt)
         {
             //Tag in Jahr
-            int n = dt.DayOfYear;
+            int nDayOfYear = dt.DayOfYear;
 
             //Erster Tag in Jahr, welchem entspricht 01/01 
             DateTime dtFrom = new DateTime(dt.Year,1,1,0,0,0);
 
             //Wochen Tag von "dtFrom"
-            int nWoWhatTag1stJan = (int)dtFrom.DayOfWeek;
+            int nWeekDay1stJan = (int)dtFrom.DayOfWeek;
 
             //Woche, Montag ist der erste Tag in Woche 
-            return (((nWoWhatTag1stJan + 2) % 7 + (3+n)) / 7);
+            return (((nWeekDay1stJan + 2) % 7 + (3+nDayOfYear)) / 7);
         }
 
         //aktuellen Oster-Datum
@@ -252,7 +252,7 @@ namespace Raumplaner2
         }
 
         //Letzte Tag im Monat, welcher Anzahl von Tagen in Woche entspricht
-        private DateTime GetLastOcurenceInMonth(int nDay, int iYear, int iMonth)
+        private DateTime GetLastOcurenceInMonth(int nDayOfWeek, int iYear, int iMonth)
         {
             int nDaysInMonth = GetDaysinMonth(iYear, iMonth);
             DateTime dtToBeTested = new DateTime(iYear, iMonth, nDaysInMonth, 0, 0, 0);
@@ -262,7 +262,7 @@ namespace Raumplaner2
             for (int i = nDaysInMonth; i >= nDaysInMonth - 6; i--)
             {
                 dtToBeTested = new DateTime(iYear, iMonth, i, 0, 0, 0);
-                if ((int)dtToBeTested.DayOfWeek == nDay)
+                if ((int)dtToBeTested.DayOfWeek == nDayOfWeek)
                 {
                     return dtToBeTested;
                 }
@@ -464,10 +464,10 @@ namespace Raumplaner2
                          else if (nIndexEaster != -1)
                             {
                                 //nach den zu erstenden Ereignis suchen
-                                int nIndexBegin2 = nIndexEaster + 3;
+                                int nIndexBegin = nIndexEaster + 3;
 
                                 //unschöntigkeiten entfernen
-                                string sNoOfDays = sEvent.Substring(nIndexBegin2, nIndexEnd - nIndexBegin2);
+                                string sNoOfDays = sEvent.Substring(nIndexBegin, nIndexEnd - nIndexBegin);
 
                                 // Ostertager und Ereignisse hinzufügen
                                 AddToArray(sEvent.Substring(0, iIndex),
@@ -476,8 +476,8 @@ namespace Raumplaner2
                             //multipler Tag?
                             else if (nIndexMultipleDay != -1)
                             {
-                                int nIndexBegin2 = nIndexMultipleDay + 3;
-                                int nIndexSeparator = sEvent.IndexOf(",", nIndexBegin2);
+                                int nIndexBegin = nIndexMultipleDay + 3;
+                                int nIndexSeparator = sEvent.IndexOf(",", nIndexBegin);
                                 if (nIndexSeparator != -1)
                                 {
                                     int nSndIndexSeparator = sEvent.IndexOf(",", nIndexSeparator + 1);
@@ -486,7 +486,7 @@ namespace Raumplaner2
                                         // The form is "Name:+++M,W,N;". W follows DayOfWeek
                                         // numbering (Sunday=0), so "+++5,1,2;" is the second
                                         // Monday in May.
-                                        string sMonth = sEvent.Substring(nIndexBegin2, nIndexSeparator - nIndexBegin2);
+                                        string sMonth = sEvent.Substring(nIndexBegin, nIndexSeparator - nIndexBegin);
                                         string sDay = sEvent.Substring(nIndexSeparator + 1,
                                                                        nSndIndexSeparator - nIndexSeparator - 1);
                                         string sNoOfWeek = sEvent.Substring(nSndIndexSeparator + 1,
@@ -502,13 +502,13 @@ namespace Raumplaner2
                             //letzter angegebener Tag im Jahr? (z.B. 21.06 => Lettizter Montag im Juni)
                             else if (nIndexLastWeekDay != -1)
                             {
-                                int nIndexBegin2 = nIndexLastWeekDay + 3;
-                                int nIndexSeparator = sEvent.IndexOf(",", nIndexBegin2);
+                                int nIndexBegin = nIndexLastWeekDay + 3;
+                                int nIndexSeparator = sEvent.IndexOf(",", nIndexBegin);
                                 if (nIndexSeparator != -1)
                                 {
                                     // The form is "Name:---M,W;". For example, "---5,1;" is the
                                     // last Monday in May.
-                                    string sMonth = sEvent.Substring(nIndexBegin2, nIndexSeparator - nIndexBegin2);
+                                    string sMonth = sEvent.Substring(nIndexBegin, nIndexSeparator - nIndexBegin);
                                     string sDay = sEvent.Substring(nIndexSeparator + 1,
                                                                    nIndexEnd - nIndexSeparator - 1);
 
@@ -521,13 +521,13 @@ namespace Raumplaner2
                             //nahesten Sonntag im Monat
                             else if (nIndexNearestSunday != -1)
                             {
-                                int nIndexBegin2 = nIndexNearestSunday + sNearestSunday.Length;
-                                int nIndexSeparator = sEvent.IndexOf(",", nIndexBegin2);
+                                int nIndexBegin = nIndexNearestSunday + sNearestSunday.Length;
+                                int nIndexSeparator = sEvent.IndexOf(",", nIndexBegin);
                                 if (nIndexSeparator != -1)
                                 {
                                     // The month comes before the day, "Name:NEAREST_SUNDAY M,D;",
                                     // and GetNearestSunday also takes the month first.
-                                    string sMonth = sEvent.Substring(nIndexBegin2, nIndexSeparator - nIndexBegin2);
+                                    string sMonth = sEvent.Substring(nIndexBegin, nIndexSeparator - nIndexBegin);
                                     string sDay = sEvent.Substring(nIndexSeparator + 1,
                                                                    nIndexEnd - nIndexSeparator - 1);
 
@@ -584,16 +584,16 @@ namespace Raumplaner2
                                 if (iSepIndex != -1)
                                 {
                                     //Letzter Komma finden
-                                    int iFirstSepIndex = sEvent.LastIndexOf(",");
-                                    if ((iFirstSepIndex != -1) && (iFirstSepIndex != iSepIndex))
+                                    int iLastSepIndex = sEvent.LastIndexOf(",");
+                                    if ((iLastSepIndex != -1) && (iLastSepIndex != iSepIndex))
                                     {
                                         //Jahr finden
-                                        string sYear = sEvent.Substring(iFirstSepIndex + 1, 4);
+                                        string sYear = sEvent.Substring(iLastSepIndex + 1, 4);
                                         //Monat finden
                                         string sMonth = sEvent.Substring(iIndex + 1, iSepIndex - iIndex - 1);
 
                                         // The form is "Name:M,D,YYYY;", so the day ends at the last comma.
-                                        string sDay = sEvent.Substring(iSepIndex + 1, iFirstSepIndex - iSepIndex - 1);
+                                        string sDay = sEvent.Substring(iSepIndex + 1, iLastSepIndex - iSepIndex - 1);
 
                                         dtTemp = new DateTime(ConvertStringToInt(sYear), ConvertStringToInt(sMonth),
                                             ConvertStringToInt(sDay), 0, 0, 0);
