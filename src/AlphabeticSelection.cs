@@ -39,9 +39,9 @@ namespace Raumplaner2 {
 			// the last valid range stays shown and only the label changes.
 			if (iZ >= iA)
 			{
-				sA = Convert.ToChar(iA + (int)('A')).ToString();
+				sA = Convert.ToChar(iA + 'A').ToString();
 				// The end letter may be stale if it was moved while the range was invalid.
-				sZ = Convert.ToChar(iZ + (int)('A')).ToString();
+				sZ = Convert.ToChar(iZ + 'A').ToString();
 				this.labelOutput.Content = sA + " - " + sZ;
 				m_MainWindow.myFrameRendererDay.Show(m_MainWindow.dateToShow.SelectedDate.Value, -1, -1, sA, sZ);
 			}
@@ -58,9 +58,9 @@ namespace Raumplaner2 {
 				iZ = (int)e.NewValue;
 				if (iZ >= iA)
 				{
-					sZ = Convert.ToChar(iZ + (int)('A')).ToString();
+					sZ = Convert.ToChar(iZ + 'A').ToString();
 					// The start letter may be stale if it was moved while the range was invalid.
-					sA = Convert.ToChar(iA + (int)('A')).ToString();
+					sA = Convert.ToChar(iA + 'A').ToString();
 					this.labelOutput.Content = sA + " - " + sZ;
 					m_MainWindow.myFrameRendererDay.Show(m_MainWindow.dateToShow.SelectedDate.Value, -1, -1, sA, sZ);
 				}

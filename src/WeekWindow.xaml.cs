@@ -154,7 +154,7 @@ namespace Raumplaner2
             if (print == true)
             {
                 // Prints the renderer control as it is laid out on screen, in landscape.
-                printDialog.PrintVisual(myFramRendererWeek as Visual, "SeltaLix");
+                printDialog.PrintVisual(myFramRendererWeek, "SeltaLix");
             }
         }
 
