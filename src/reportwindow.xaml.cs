@@ -77,24 +77,24 @@ namespace Raumplaner2
                 return;
             }
 
-            // The entry is split at commas as last, middle, first name. The whole string is also
+            // The entry is split at commas as name, vorname, anrede. The whole string is also
             // what events are matched against below.
-            string sBehandler = combobox.SelectedValue.ToString();
+            string sMember = combobox.SelectedValue.ToString();
 
-            string[] sSplitted = sBehandler.Split(',');
+            string[] sSplitted = sMember.Split(',');
 
-            string sFirstName  = string.Empty;
-            string sMiddleName = string.Empty;
-            string sLastName   = string.Empty;
+            string sAnrede  = string.Empty;
+            string sVorname = string.Empty;
+            string sName    = string.Empty;
 
             if (sSplitted.Count() > 1)
             {
-                sFirstName  = sSplitted.Count() > 2 ? sSplitted[2].Trim() : string.Empty;
-                sMiddleName = sSplitted[1].Trim();
-                sLastName   = sSplitted[0].Trim();
+                sAnrede  = sSplitted.Count() > 2 ? sSplitted[2].Trim() : string.Empty;
+                sVorname = sSplitted[1].Trim();
+                sName    = sSplitted[0].Trim();
             }
 
-            DataTable dt = m_db_connectDB.GetMemberData(sFirstName, sMiddleName, sLastName);
+            DataTable dt = m_db_connectDB.GetMemberData(sAnrede, sVorname, sName);
 
             string m0 = Convert.ToString(dt.Rows[0].ItemArray[0]);
             string m1 = Convert.ToString(dt.Rows[0].ItemArray[1]);
@@ -126,7 +126,7 @@ namespace Raumplaner2
                 HolidaysAndEventsEx hef = (HolidaysAndEventsEx)ie.Current;
 
                 //hier filtern wir
-                if (hef.Member() == sBehandler)
+                if (hef.Member() == sMember)
                 {
                     if (bFirst)
                     {
