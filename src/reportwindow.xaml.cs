@@ -96,19 +96,19 @@ namespace Raumplaner2
 
             DataTable dt = m_db_connectDB.GetMemberData(sAnrede, sVorname, sName);
 
-            string m0 = Convert.ToString(dt.Rows[0].ItemArray[0]);
-            string m1 = Convert.ToString(dt.Rows[0].ItemArray[1]);
-            string m2 = Convert.ToString(dt.Rows[0].ItemArray[2]);
-            string m3 = Convert.ToString(dt.Rows[0].ItemArray[3]);
-            string m4 = Convert.ToString(dt.Rows[0].ItemArray[4]);
+            string sRowAnrede = Convert.ToString(dt.Rows[0].ItemArray[0]);
+            string sRowVorname = Convert.ToString(dt.Rows[0].ItemArray[1]);
+            string sRowName = Convert.ToString(dt.Rows[0].ItemArray[2]);
+            string sRowTel1 = Convert.ToString(dt.Rows[0].ItemArray[3]);
+            string sRowMobile = Convert.ToString(dt.Rows[0].ItemArray[4]);
 
-            string m5  = Convert.ToString(dt.Rows[0].ItemArray[5]);
-            string m6  = Convert.ToString(dt.Rows[0].ItemArray[6]);
-            string m7  = Convert.ToString(dt.Rows[0].ItemArray[7]);
-            string m8  = Convert.ToString(dt.Rows[0].ItemArray[8]);
+            string sRowPLZ = Convert.ToString(dt.Rows[0].ItemArray[5]);
+            string sRowCity = Convert.ToString(dt.Rows[0].ItemArray[6]);
+            string sRowStreet = Convert.ToString(dt.Rows[0].ItemArray[7]);
+            string sRowEmail = Convert.ToString(dt.Rows[0].ItemArray[8]);
 
 
-            string s = string.Format("{0} {1} {2}\n{3}, {4}\n{5} {6}\n{7}\n{8}", m0, m1, m2, m3, m4, m5, m6, m7, m8);
+            string s = string.Format("{0} {1} {2}\n{3}, {4}\n{5} {6}\n{7}\n{8}", sRowAnrede, sRowVorname, sRowName, sRowTel1, sRowMobile, sRowPLZ, sRowCity, sRowStreet, sRowEmail);
             paragraph.Inlines.Add(new Run(s));
 
             IEnumerator ie = m_db_connectDB.HolidaysAndEventsGet("1", m_dtStart, m_dtEnd, true, m_BehandlerKunde).GetEnumerator();
