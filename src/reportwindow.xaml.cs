@@ -108,8 +108,7 @@ namespace Raumplaner2
             string sRowEmail = Convert.ToString(dt.Rows[0].ItemArray[8]);
 
 
-            string s = string.Format("{0} {1} {2}\n{3}, {4}\n{5} {6}\n{7}\n{8}", sRowAnrede, sRowVorname, sRowName, sRowTel1, sRowMobile, sRowPLZ, sRowCity, sRowStreet, sRowEmail);
-            paragraph.Inlines.Add(new Run(s));
+            paragraph.Inlines.Add(new Run(string.Format("{0} {1} {2}\n{3}, {4}\n{5} {6}\n{7}\n{8}", sRowAnrede, sRowVorname, sRowName, sRowTel1, sRowMobile, sRowPLZ, sRowCity, sRowStreet, sRowEmail)));
 
             IEnumerator ie = m_db_connectDB.HolidaysAndEventsGet("1", m_dtStart, m_dtEnd, true, m_BehandlerKunde).GetEnumerator();
 
@@ -140,8 +139,7 @@ namespace Raumplaner2
                     // the range or ends after it is left out.
                     if ((hef.From() >= m_dtStart) && (hef.To() <= m_dtEnd))
                     {
-                        string text = nNumber.ToString() + ": " + hef.From().ToLongDateString() + ": " + m_db_connectDB.ConvertToUniversalTime(hef.From()).ToShortTimeString() + " - " + m_db_connectDB.ConvertToUniversalTime(hef.To()).ToShortTimeString() + "\n";
-                        paragraph.Inlines.Add(new Run(text));
+                        paragraph.Inlines.Add(new Run(nNumber.ToString() + ": " + hef.From().ToLongDateString() + ": " + m_db_connectDB.ConvertToUniversalTime(hef.From()).ToShortTimeString() + " - " + m_db_connectDB.ConvertToUniversalTime(hef.To()).ToShortTimeString() + "\n"));
                         // The numbering counts listed events only and starts at 1.
                         nNumber++;
                     }
