@@ -568,13 +568,13 @@ namespace Raumplaner2
 
         public void DeleteDS()
         {
-            HolidaysAndEventsEx mainWindowDataEx = myFrameRendererDay.GetHolidaysAndEventsContextMenu();
-            if (mainWindowDataEx == null || mainWindowDataEx.id() == -1)
+            HolidaysAndEventsEx holidaysAndEventsEx = myFrameRendererDay.GetHolidaysAndEventsContextMenu();
+            if (holidaysAndEventsEx == null || holidaysAndEventsEx.id() == -1)
             {
                 string sID = "";
                 DateTime dt = myFrameRendererDay.GetTimeFromPosition(ref sID);
-                mainWindowDataEx = this.m_db_connectDB.HolidaysAndEventsGet(sID, dt, myFrameRendererDay.m_ToDisplay);
-                if (mainWindowDataEx == null || mainWindowDataEx.id() == -1)
+                holidaysAndEventsEx = this.m_db_connectDB.HolidaysAndEventsGet(sID, dt, myFrameRendererDay.m_ToDisplay);
+                if (holidaysAndEventsEx == null || holidaysAndEventsEx.id() == -1)
                 {
                     MessageBox.Show("Bitte wählen Sie einen Datensatz aus !", "Planer", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
@@ -582,15 +582,15 @@ namespace Raumplaner2
             }
 
             if (MessageBox.Show("Wollen Sie den Datensatz:" +
-                    "\r\n\r\nTermin: " + mainWindowDataEx.From().ToShortDateString() + ": " + mainWindowDataEx.From().ToShortTimeString() + " - " + mainWindowDataEx.To().ToShortTimeString() +
-                    "\r\nTherapeut : " + mainWindowDataEx.Behandler() +
-                    "\r\nPatient: " + mainWindowDataEx.Member() +
-                    "\r\nRaum: " + mainWindowDataEx.Raum() +
-                    "\r\nwas: " + mainWindowDataEx.Todo() +
+                    "\r\n\r\nTermin: " + holidaysAndEventsEx.From().ToShortDateString() + ": " + holidaysAndEventsEx.From().ToShortTimeString() + " - " + holidaysAndEventsEx.To().ToShortTimeString() +
+                    "\r\nTherapeut : " + holidaysAndEventsEx.Behandler() +
+                    "\r\nPatient: " + holidaysAndEventsEx.Member() +
+                    "\r\nRaum: " + holidaysAndEventsEx.Raum() +
+                    "\r\nwas: " + holidaysAndEventsEx.Todo() +
                     "\r\n\r\nwirklich löschen ?", "Bestätigung", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Cancel) == MessageBoxResult.Yes)
             {
 
-                this.m_db_connectDB.Delete(mainWindowDataEx.id());
+                this.m_db_connectDB.Delete(holidaysAndEventsEx.id());
                 myFrameRendererDay.Show(dateToShow.SelectedDate.Value, -1, -1, "A", "Z");
             }
         }
@@ -600,15 +600,15 @@ namespace Raumplaner2
         }
         private void MenuItem_Click_Copy(object sender, RoutedEventArgs e)
         {
-            HolidaysAndEventsEx mainWindowDataEx = myFrameRendererDay.GetHolidaysAndEventsContextMenu();
+            HolidaysAndEventsEx holidaysAndEventsEx = myFrameRendererDay.GetHolidaysAndEventsContextMenu();
             try
             {
-                if (mainWindowDataEx == null || mainWindowDataEx.id() == -1)
+                if (holidaysAndEventsEx == null || holidaysAndEventsEx.id() == -1)
                 {
                     string sID = "";
                     DateTime dt = myFrameRendererDay.GetTimeFromPosition(ref sID);
-                    mainWindowDataEx = this.m_db_connectDB.HolidaysAndEventsGet(sID, dt, myFrameRendererDay.m_ToDisplay);
-                    if (mainWindowDataEx == null || mainWindowDataEx.id() == -1)
+                    holidaysAndEventsEx = this.m_db_connectDB.HolidaysAndEventsGet(sID, dt, myFrameRendererDay.m_ToDisplay);
+                    if (holidaysAndEventsEx == null || holidaysAndEventsEx.id() == -1)
                     {
                         MessageBox.Show("Bitte wählen Sie zuerst einen Datensatz aus !", "Planer", MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
