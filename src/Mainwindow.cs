@@ -690,10 +690,10 @@ namespace Raumplaner2
         {
             Updates updates = new Updates();
 
-            string v = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            string sVer = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             string sVerNew = updates.GetVersionInfo(g_sWeb + Updates.g_sVersion);
 
-            MessageBox.Show("Sie arbeiten mit Version:\t " + v + "\r\naktuell ist:\t\t\t" + sVerNew + "\r\nUpdates sind in einer Versionsnummer (z.B. von 1.5.0.0 auf 1.9.9.0) kostenlos", "Versionsvergleich", MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBox.Show("Sie arbeiten mit Version:\t " + sVer + "\r\naktuell ist:\t\t\t" + sVerNew + "\r\nUpdates sind in einer Versionsnummer (z.B. von 1.5.0.0 auf 1.9.9.0) kostenlos", "Versionsvergleich", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         public void ExportToJPEG(string path)
