@@ -785,9 +785,7 @@ namespace Raumplaner2
                 myFrameRendererDay.Measure(size);
                 myFrameRendererDay.Arrange(new Rect(size));
 
-                string fileName = dlg.FileName;
-
-                Package package = Package.Open(fileName, FileMode.Create);
+                Package package = Package.Open(dlg.FileName, FileMode.Create);
                 XpsDocument doc = new XpsDocument(package);
                 try
                 {
