@@ -51,30 +51,30 @@ namespace Raumplaner2
             CalendarOwn calendClass = new CalendarOwn();
             // Marks seven consecutive days starting at the date PrevMonday returns. For example,
             // starting from Monday the 6th, it marks the 6th through the 12th.
-            DateTime dt2 = calendClass.PrevMonday(dt);
+            DateTime dtDay = calendClass.PrevMonday(dt);
 
             // Each Add may raise SelectedDatesChanged again, which calls back into
             // ShowFramRendererWeek.
-            calendar.SelectedDates.Add(dt2);
-            dt2 = dt2 + new TimeSpan(1, 0, 0, 0);
+            calendar.SelectedDates.Add(dtDay);
+            dtDay = dtDay + new TimeSpan(1, 0, 0, 0);
 
-            calendar.SelectedDates.Add(dt2);
-            dt2 = dt2 + new TimeSpan(1, 0, 0, 0);
+            calendar.SelectedDates.Add(dtDay);
+            dtDay = dtDay + new TimeSpan(1, 0, 0, 0);
 
-            calendar.SelectedDates.Add(dt2);
-            dt2 = dt2 + new TimeSpan(1, 0, 0, 0);
+            calendar.SelectedDates.Add(dtDay);
+            dtDay = dtDay + new TimeSpan(1, 0, 0, 0);
 
-            calendar.SelectedDates.Add(dt2);
-            dt2 = dt2 + new TimeSpan(1, 0, 0, 0);
+            calendar.SelectedDates.Add(dtDay);
+            dtDay = dtDay + new TimeSpan(1, 0, 0, 0);
 
-            calendar.SelectedDates.Add(dt2);
-            dt2 = dt2 + new TimeSpan(1, 0, 0, 0);
+            calendar.SelectedDates.Add(dtDay);
+            dtDay = dtDay + new TimeSpan(1, 0, 0, 0);
 
-            calendar.SelectedDates.Add(dt2);
-            dt2 = dt2 + new TimeSpan(1, 0, 0, 0);
+            calendar.SelectedDates.Add(dtDay);
+            dtDay = dtDay + new TimeSpan(1, 0, 0, 0);
 
-            calendar.SelectedDates.Add(dt2);
-            dt2 = dt2 + new TimeSpan(1, 0, 0, 0);
+            calendar.SelectedDates.Add(dtDay);
+            dtDay = dtDay + new TimeSpan(1, 0, 0, 0);
         }
 
         private void cb_Therapeut_SelectionChanged(object sender, SelectionChangedEventArgs e)
