@@ -568,13 +568,13 @@ namespace Raumplaner2
 
         public void DeleteDS()
         {
-            HolidaysAndEventsEx mainWindowDataEx = myFrameRendererDay.GetHolidaysAndEventsContextMenu();
-            if (mainWindowDataEx == null || mainWindowDataEx.id() == -1)
+            HolidaysAndEventsEx holidaysAndEventsEx = myFrameRendererDay.GetHolidaysAndEventsContextMenu();
+            if (holidaysAndEventsEx == null || holidaysAndEventsEx.id() == -1)
             {
                 string sID = "";
                 DateTime dt = myFrameRendererDay.GetTimeFromPosition(ref sID);
-                mainWindowDataEx = this.m_db_connectDB.HolidaysAndEventsGet(sID, dt, myFrameRendererDay.m_ToDisplay);
-                if (mainWindowDataEx == null || mainWindowDataEx.id() == -1)
+                holidaysAndEventsEx = this.m_db_connectDB.HolidaysAndEventsGet(sID, dt, myFrameRendererDay.m_ToDisplay);
+                if (holidaysAndEventsEx == null || holidaysAndEventsEx.id() == -1)
                 {
                     MessageBox.Show("Bitte wählen Sie einen Datensatz aus !", "Planer", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
@@ -582,15 +582,15 @@ namespace Raumplaner2
             }
 
             if (MessageBox.Show("Wollen Sie den Datensatz:" +
-                    "\r\n\r\nTermin: " + mainWindowDataEx.From().ToShortDateString() + ": " + mainWindowDataEx.From().ToShortTimeString() + " - " + mainWindowDataEx.To().ToShortTimeString() +
-                    "\r\nTherapeut : " + mainWindowDataEx.Behandler() +
-                    "\r\nPatient: " + mainWindowDataEx.Member() +
-                    "\r\nRaum: " + mainWindowDataEx.Raum() +
-                    "\r\nwas: " + mainWindowDataEx.Todo() +
+                    "\r\n\r\nTermin: " + holidaysAndEventsEx.From().ToShortDateString() + ": " + holidaysAndEventsEx.From().ToShortTimeString() + " - " + holidaysAndEventsEx.To().ToShortTimeString() +
+                    "\r\nTherapeut : " + holidaysAndEventsEx.Behandler() +
+                    "\r\nPatient: " + holidaysAndEventsEx.Member() +
+                    "\r\nRaum: " + holidaysAndEventsEx.Raum() +
+                    "\r\nwas: " + holidaysAndEventsEx.Todo() +
                     "\r\n\r\nwirklich löschen ?", "Bestätigung", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Cancel) == MessageBoxResult.Yes)
             {
 
-                this.m_db_connectDB.Delete(mainWindowDataEx.id());
+                this.m_db_connectDB.Delete(holidaysAndEventsEx.id());
                 myFrameRendererDay.Show(dateToShow.SelectedDate.Value, -1, -1, "A", "Z");
             }
         }
@@ -600,15 +600,15 @@ namespace Raumplaner2
         }
         private void MenuItem_Click_Copy(object sender, RoutedEventArgs e)
         {
-            HolidaysAndEventsEx mainWindowDataEx = myFrameRendererDay.GetHolidaysAndEventsContextMenu();
+            HolidaysAndEventsEx holidaysAndEventsEx = myFrameRendererDay.GetHolidaysAndEventsContextMenu();
             try
             {
-                if (mainWindowDataEx == null || mainWindowDataEx.id() == -1)
+                if (holidaysAndEventsEx == null || holidaysAndEventsEx.id() == -1)
                 {
                     string sID = "";
                     DateTime dt = myFrameRendererDay.GetTimeFromPosition(ref sID);
-                    mainWindowDataEx = this.m_db_connectDB.HolidaysAndEventsGet(sID, dt, myFrameRendererDay.m_ToDisplay);
-                    if (mainWindowDataEx == null || mainWindowDataEx.id() == -1)
+                    holidaysAndEventsEx = this.m_db_connectDB.HolidaysAndEventsGet(sID, dt, myFrameRendererDay.m_ToDisplay);
+                    if (holidaysAndEventsEx == null || holidaysAndEventsEx.id() == -1)
                     {
                         MessageBox.Show("Bitte wählen Sie zuerst einen Datensatz aus !", "Planer", MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
@@ -690,10 +690,10 @@ namespace Raumplaner2
         {
             Updates updates = new Updates();
 
-            string v = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            string sVer = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             string sVerNew = updates.GetVersionInfo(g_sWeb + Updates.g_sVersion);
 
-            MessageBox.Show("Sie arbeiten mit Version:\t " + v + "\r\naktuell ist:\t\t\t" + sVerNew + "\r\nUpdates sind in einer Versionsnummer (z.B. von 1.5.0.0 auf 1.9.9.0) kostenlos", "Versionsvergleich", MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBox.Show("Sie arbeiten mit Version:\t " + sVer + "\r\naktuell ist:\t\t\t" + sVerNew + "\r\nUpdates sind in einer Versionsnummer (z.B. von 1.5.0.0 auf 1.9.9.0) kostenlos", "Versionsvergleich", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         public void ExportToJPEG(string path)
@@ -785,9 +785,7 @@ namespace Raumplaner2
                 myFrameRendererDay.Measure(size);
                 myFrameRendererDay.Arrange(new Rect(size));
 
-                string fileName = dlg.FileName;
-
-                Package package = Package.Open(fileName, FileMode.Create);
+                Package package = Package.Open(dlg.FileName, FileMode.Create);
                 XpsDocument doc = new XpsDocument(package);
                 try
                 {

@@ -77,39 +77,38 @@ namespace Raumplaner2
                 return;
             }
 
-            // The entry is split at commas as last, middle, first name. The whole string is also
+            // The entry is split at commas as name, vorname, anrede. The whole string is also
             // what events are matched against below.
-            string sBehandler = combobox.SelectedValue.ToString();
+            string sMember = combobox.SelectedValue.ToString();
 
-            string[] sSplitted = sBehandler.Split(',');
+            string[] sSplitted = sMember.Split(',');
 
-            string sFirstName  = string.Empty;
-            string sMiddleName = string.Empty;
-            string sLastName   = string.Empty;
+            string sAnrede  = string.Empty;
+            string sVorname = string.Empty;
+            string sName    = string.Empty;
 
             if (sSplitted.Count() > 1)
             {
-                sFirstName  = sSplitted.Count() > 2 ? sSplitted[2].Trim() : string.Empty;
-                sMiddleName = sSplitted[1].Trim();
-                sLastName   = sSplitted[0].Trim();
+                sAnrede  = sSplitted.Count() > 2 ? sSplitted[2].Trim() : string.Empty;
+                sVorname = sSplitted[1].Trim();
+                sName    = sSplitted[0].Trim();
             }
 
-            DataTable dt = m_db_connectDB.GetMemberData(sFirstName, sMiddleName, sLastName);
+            DataTable dt = m_db_connectDB.GetMemberData(sAnrede, sVorname, sName);
 
-            string m0 = Convert.ToString(dt.Rows[0].ItemArray[0]);
-            string m1 = Convert.ToString(dt.Rows[0].ItemArray[1]);
-            string m2 = Convert.ToString(dt.Rows[0].ItemArray[2]);
-            string m3 = Convert.ToString(dt.Rows[0].ItemArray[3]);
-            string m4 = Convert.ToString(dt.Rows[0].ItemArray[4]);
+            string sRowAnrede = Convert.ToString(dt.Rows[0].ItemArray[0]);
+            string sRowVorname = Convert.ToString(dt.Rows[0].ItemArray[1]);
+            string sRowName = Convert.ToString(dt.Rows[0].ItemArray[2]);
+            string sRowTel1 = Convert.ToString(dt.Rows[0].ItemArray[3]);
+            string sRowMobile = Convert.ToString(dt.Rows[0].ItemArray[4]);
 
-            string m5  = Convert.ToString(dt.Rows[0].ItemArray[5]);
-            string m6  = Convert.ToString(dt.Rows[0].ItemArray[6]);
-            string m7  = Convert.ToString(dt.Rows[0].ItemArray[7]);
-            string m8  = Convert.ToString(dt.Rows[0].ItemArray[8]);
+            string sRowPLZ = Convert.ToString(dt.Rows[0].ItemArray[5]);
+            string sRowCity = Convert.ToString(dt.Rows[0].ItemArray[6]);
+            string sRowStreet = Convert.ToString(dt.Rows[0].ItemArray[7]);
+            string sRowEmail = Convert.ToString(dt.Rows[0].ItemArray[8]);
 
 
-            string s = string.Format("{0} {1} {2}\n{3}, {4}\n{5} {6}\n{7}\n{8}", m0, m1, m2, m3, m4, m5, m6, m7, m8);
-            paragraph.Inlines.Add(new Run(s));
+            paragraph.Inlines.Add(new Run(string.Format("{0} {1} {2}\n{3}, {4}\n{5} {6}\n{7}\n{8}", sRowAnrede, sRowVorname, sRowName, sRowTel1, sRowMobile, sRowPLZ, sRowCity, sRowStreet, sRowEmail)));
 
             IEnumerator ie = m_db_connectDB.HolidaysAndEventsGet("1", m_dtStart, m_dtEnd, true, m_BehandlerKunde).GetEnumerator();
 
@@ -126,7 +125,7 @@ namespace Raumplaner2
                 HolidaysAndEventsEx hef = (HolidaysAndEventsEx)ie.Current;
 
                 //hier filtern wir
-                if (hef.Member() == sBehandler)
+                if (hef.Member() == sMember)
                 {
                     if (bFirst)
                     {
@@ -140,8 +139,7 @@ namespace Raumplaner2
                     // the range or ends after it is left out.
                     if ((hef.From() >= m_dtStart) && (hef.To() <= m_dtEnd))
                     {
-                        string text = nNumber.ToString() + ": " + hef.From().ToLongDateString() + ": " + m_db_connectDB.ConvertToUniversalTime(hef.From()).ToShortTimeString() + " - " + m_db_connectDB.ConvertToUniversalTime(hef.To()).ToShortTimeString() + "\n";
-                        paragraph.Inlines.Add(new Run(text));
+                        paragraph.Inlines.Add(new Run(nNumber.ToString() + ": " + hef.From().ToLongDateString() + ": " + m_db_connectDB.ConvertToUniversalTime(hef.From()).ToShortTimeString() + " - " + m_db_connectDB.ConvertToUniversalTime(hef.To()).ToShortTimeString() + "\n"));
                         // The numbering counts listed events only and starts at 1.
                         nNumber++;
                     }
