@@ -512,8 +512,7 @@ namespace Raumplaner2
         void SaveSetting()
         {
 
-            SettingsToSave settingsToSave = new SettingsToSave();
-            settingsToSave = SettingsLocal.Read();
+            SettingsToSave settingsToSave = SettingsLocal.Read();
 
             settingsToSave.WindowWidth = (int)this.Width;
             settingsToSave.WindowHeight = (int)this.Height;
