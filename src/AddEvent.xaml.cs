@@ -43,7 +43,7 @@ namespace Raumplaner2
             timepickerStart.TimeInterval = timepickerEnd.TimeInterval = new TimeSpan(0, 5, 0);
 
             // The start goes on the 5-minute raster, as a dragged booking does.
-            TimeSpan tsStart = new TimeSpan(he.From().Hour, Util.GetNextNumber(he.From().Minute), 0);
+            TimeSpan tsStart = new TimeSpan(he.From().Hour, Util.RoundDownToFiveMinutes(he.From().Minute), 0);
             TimeSpan tsEnd = he.To().TimeOfDay;
             if (he.From() == he.To())
             {

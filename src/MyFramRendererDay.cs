@@ -534,7 +534,7 @@ namespace Raumplaner2
 					System.Windows.Input.Mouse.GetPosition(this).X - moveRectLeftStart,
 					dYOffset));
 
-                dtThis = new DateTime(dtThis.Year, dtThis.Month, dtThis.Day, dtThis.Hour, Util.GetNextNumber(dtThis.Minute), 0);
+                dtThis = new DateTime(dtThis.Year, dtThis.Month, dtThis.Day, dtThis.Hour, Util.RoundDownToFiveMinutes(dtThis.Minute), 0);
 
 				System.DateTime dtBefore = m_HolidaysAndEventsEx.To();
 				System.DateTime dtAfter = m_HolidaysAndEventsEx.From();

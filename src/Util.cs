@@ -26,7 +26,7 @@ namespace Raumplaner2
         }
 
         // The minute of a dropped booking on the 5-minute raster: 0 to 55, never 60.
-        public static int GetNextNumber(int iMinute)
+        public static int RoundDownToFiveMinutes(int iMinute)
         {
             return iMinute / 5 * 5;
         }
